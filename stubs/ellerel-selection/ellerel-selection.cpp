@@ -25,8 +25,8 @@
 //     OBJECT_REGISTRATION_FAILED -24. vgsRegisterSkinClusterFromData fails with +1.
 //   VG_HandSide: UNKNOWN_HANDSIDE 0, LEFT 1, RIGHT 2.
 //   VG_BoneType: WRIST 0 (others stored as given).
-//   VG_InteractionMode: EMPTY 0, HOLD 2, HOLD_MULTIHAND 8 (the only ones emitted; see kMode*).
-//   VG_JointType: FLOATING 0, REVOLUTE (= ROTATION) 1, PRISMATIC 2, FIXED 3, PLANAR 4, CONE 5,
+//   VG_InteractionMode: EMPTY 0, HOLD 4, HOLD_MULTIHAND 5 (the only ones emitted; see kMode*).
+//   VG_JointType: FLOATING 0, REVOLUTE (= ROTATION) 1, PRISMATIC 2, CONE 3, PLANAR 4, FIXED 5,
 //     ROOT 6.  VG_MotionType: Limited 0 (anything else is not clamped).
 //   VG_GraspLabel: SUCCEEDED 0, PRIMARY 1, DISABLED 2.
 //   VG_InteractionType TRIGGER_GRASP 0 and VG_SynthesisMethod DYNAMIC_GRASP 0 are the defaults.
@@ -62,8 +62,8 @@ enum : int32_t
 };
 enum : int32_t { kLeft = 1, kRight = 2 };
 enum : int32_t { kWrist = 0 };
-enum : int32_t { kModeEmpty = 0, kModeHold = 2, kModeHoldMultihand = 8 };
-enum : int32_t { kFloating = 0, kRevolute = 1, kPrismatic = 2, kFixed = 3, kPlanar = 4, kCone = 5, kRoot = 6 };
+enum : int32_t { kModeEmpty = 0, kModeHold = 4, kModeHoldMultihand = 5 };
+enum : int32_t { kFloating = 0, kRevolute = 1, kPrismatic = 2, kCone = 3, kPlanar = 4, kFixed = 5, kRoot = 6 };
 enum : int32_t { kMotionLimited = 0 };
 enum : int32_t { kLabelSucceeded = 0, kLabelPrimary = 1, kLabelDisabled = 2 };
 static const float kGrabThreshold = 0.5f;
