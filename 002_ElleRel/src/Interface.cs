@@ -12,6 +12,7 @@ namespace ElleRel
         internal enum InitState
         {
             Disconnected,
+            NotInitialized = Disconnected,
             Initialized,
             Paused
         }
@@ -241,7 +242,7 @@ namespace ElleRel
                 secondaryType = VG_SensorType.NO_CONTROLLER;
             }
             // load external controllers
-            foreach (Interface.VG_SensorSetup sensorProfile in sensorProfilesToCalibrate)
+            foreach (VG_SensorSetup sensorProfile in sensorProfilesToCalibrate)
             {
                 // m_controllerClasses holds controller names separated by ';'; each profile
                 // registers its own set for every hand the avatar has.

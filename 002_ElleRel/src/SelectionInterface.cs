@@ -397,7 +397,7 @@ namespace ElleRel
         {
             // The buffer is pinned so the garbage collector cannot move it while the native side
             // reads it. The length is cast to uint and passed in bytes.
-            VG_IReturnCode result = DLLvgsInjectGraspDBFromBuffer(new HandleHelper<byte>(grasp, GCHandleType.Pinned).ptr, (uint)grasp.Length, true);
+            VG_IReturnCode result = DLLvgsInjectGraspDBFromBuffer(new HandleHelper<byte>(grasp).ptr, (uint)grasp.Length, true);
             if (result == VG_IReturnCode.SUCCESS)
             {
                 return;

@@ -171,7 +171,7 @@ namespace ElleRel
                     continue;
                 }
 
-                int ret_status = SelectionInterface.GetPhysicalObjectTargetPose(grabKVP.Key.transform.GetInstanceID(), out var new_pos, out var new_rot);
+                int ret_status = (int)SelectionInterface.GetPhysicalObjectTargetPose(grabKVP.Key.transform.GetInstanceID(), out var new_pos, out var new_rot);
                 // A status of 0 means a target pose is available; on any other status the helper
                 // is left where it is.
                 if (ret_status == 0)

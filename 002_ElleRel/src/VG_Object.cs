@@ -32,7 +32,7 @@ namespace ElleRel
             m_transform = obj;
             m_transformData = VG_TransformDataHelper.CreateDefaultTransformData();
             VG_TransformDataHelper.FillTransformDataFromObject(m_transformData, obj,
-                significantlyChanged: false);
+                useTScale: false);
 
             VG_Controller.OnObjectJointChanged.AddListener(UpdateHandsUpstreamMovableObjectOnArticulation);
             VG_Controller.OnObjectInternalJointChanged.AddListener(UpdateHandsUpstreamMovableObjectOnObject);
@@ -563,7 +563,7 @@ namespace ElleRel
                     VG_SelectionInterface.DLLvgsUpdateLinkedObjects();
                     VG_ColliderManager.DisconnectObjectWithJoint(this);
                     ResetPhysicalPropertyForGrabbing();
-                    if(!VG_SelectionInterface.DLLvgsIsObjectInteractable(m_transform.GetInstanceID(), drawError: false))
+                    if(!VG_SelectionInterface.DLLvgsIsObjectInteractable(m_transform.GetInstanceID(), recursive: false))
                     {
                         VG_Controller.ChangeObjectJoint(m_transform, VG_JointType.FIXED, VG_MotionType.Limited,
                             null);
@@ -586,7 +586,7 @@ namespace ElleRel
             if(m_isPhysicalBy == VG_PhysicalBy.NotPhysical)
             {
                 var ret = VG_SelectionInterface.DLLvgsSetPhysicalObject(m_transform.GetInstanceID(),
-                    dynamic: true);
+                    isphysical: true);
                 if(ret != VG_ReturnCode.SUCCESS)
                 {
                     // The new state is recorded even when the call fails, so the next call takes a

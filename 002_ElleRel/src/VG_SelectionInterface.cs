@@ -180,6 +180,8 @@ namespace ElleRel
     [Serializable]
     public class VG_Affordances
     {
+        /// <summary>Affordance of an object that is only grasped and moved freely (graspable).</summary>
+        internal const int VG_AFFORD_TRANSLATE = 1;
         [Tooltip("Set this object as graspable.")]
         public bool m_graspable = true;
         [Tooltip("Set this object as pushable by index finger.")]
