@@ -80,6 +80,7 @@ namespace Host
             {
                 RoomScene.Build(this);
                 // Further scene builders are called here, one line each.
+                ElleRelScene.Build(this);
             });
         }
 
