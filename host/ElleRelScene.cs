@@ -18,15 +18,20 @@ namespace Host
 
         public static void Build(Session s)
         {
+            // Serialized fields are never null in a scene file: each avatar has both sensor setups.
             var main = s.Add("ElleRel", new Vector3(10f, 0f, 0f)).AddComponent<MyElleRel>();
             main.m_avatars.Add(new VG_Avatar
             {
                 m_skeletalMesh = Rig(s, "Rig", "", new Vector3(10f, 1f, -0.5f)),
-                m_primarySensorSetup = new VG_SensorSetup { m_profile = Resources.Load<VG_ControllerProfile>(Profile) }
+                m_primarySensorSetup = new VG_SensorSetup { m_profile = Resources.Load<VG_ControllerProfile>(Profile) },
+                m_secondarySensorSetup = new VG_SensorSetup()
             });
             main.m_avatars.Add(new VG_Avatar
             {
                 m_skeletalMesh = Rig(s, "ReplayRig", "Replay", new Vector3(10f, 1f, -1.5f)),
+                // The layer gives a replay avatar its own profile.
+                m_primarySensorSetup = new VG_SensorSetup(),
+                m_secondarySensorSetup = new VG_SensorSetup(),
                 m_isReplay = true
             });
 
@@ -38,6 +43,11 @@ namespace Host
             drawer.m_type = VG_JointType.PRISMATIC;
             drawer.m_min = 0f;
             drawer.m_max = 0.3f;
+            // A hinge the Ball can be switched to (ChangeObjectJoint Ball Ball#1), off until then.
+            var hinge = s.Find("Ball").AddComponent<VG_Articulation>();
+            hinge.m_type = VG_JointType.REVOLUTE;
+            hinge.m_max = 90f;
+            hinge.enabled = false;
         }
 
         /// <summary>
@@ -58,7 +68,8 @@ namespace Host
 
         /// <summary>
         /// A hand rig: wrists Wrist_L / Wrist_R (prefixed), each with five fingers of three bones
-        /// (e.g. Index2_L) pointing along z, skinned by one small triangle per bone.
+        /// (Thumb0_L..Thumb2_L, Index0_L.., as the manual hand mapping names its slots) pointing
+        /// along z, skinned by one small triangle per bone.
         /// </summary>
         static SkinnedMeshRenderer Rig(Session s, string name, string prefix, Vector3 position)
         {
@@ -73,7 +84,7 @@ namespace Host
                     var parent = wrist;
                     for (int b = 1; b <= 3; b++)
                     {
-                        parent = s.Add(prefix + Fingers[f] + b + "_" + side,
+                        parent = s.Add(prefix + Fingers[f] + (b - 1) + "_" + side,
                             wrist.transform.position + new Vector3((f - 2) * 0.02f, 0f, 0.03f * b + 0.05f), parent);
                         bones.Add(parent.transform);
                     }

@@ -41,12 +41,13 @@ namespace Host
                 ["call"] = (s, a) => s.Call(a),
                 ["set"] = (s, a) => s.Set(a),
                 ["show"] = (s, a) => s.Show(a),
+                ["map"] = ManualMapping.Map,
             };
 
         /// <summary>
         /// The engine parts' values that show prints.
         /// </summary>
-        static readonly string[] EngineState = { "text", "isPlaying", "interactionLayers", "isSelected" };
+        static readonly string[] EngineState = { "text", "isPlaying", "interactionLayers", "isSelected", "linearVelocity" };
 
         readonly Dictionary<string, GameObject> objects = new Dictionary<string, GameObject>();
 
@@ -98,7 +99,8 @@ namespace Host
 
         public GameObject Find(string name)
         {
-            return objects.TryGetValue(name, out var go) ? go : null;
+            // Objects the program makes at run time (e.g. debug drawings) are found by name too.
+            return objects.TryGetValue(name, out var go) ? go : UnityEngine.Object.FindObjectsByType<Transform>(FindObjectsSortMode.None).FirstOrDefault(t => t.name == name)?.gameObject;
         }
 
         public void RunAll(TextReader input)
@@ -173,7 +175,8 @@ namespace Host
             string owner = target.Substring(0, dot), name = target.Substring(dot + 1);
             var args = a.Skip(1).ToArray();
 
-            foreach (var (instance, method) in Methods(owner, name))
+            // Among overloads taking the same arguments the one with the fewest out values comes first.
+            foreach (var (instance, method) in Methods(owner, name).OrderBy(m => m.Item2.GetParameters().Count(p => p.IsOut)))
             {
                 var ps = method.GetParameters();
                 var inputs = ps.Where(p => !p.IsOut).ToArray();
@@ -223,13 +226,18 @@ namespace Host
             int dot = target.LastIndexOf('.');
             if (dot <= 0) throw new ArgumentException("set <object>.<field> value");
             string name = target.Substring(dot + 1);
-            foreach (var component in Get(target.Substring(0, dot)).GetComponents<Component>())
+            // A field of a nested serialized class is named by its path: <object>.<field>.<field>.
+            var path = target.Substring(0, dot).Split('.');
+            foreach (var component in Get(path[0]).GetComponents<Component>())
             {
-                var field = Fields(component.GetType()).FirstOrDefault(f => f.Name == name);
+                object owner = component;
+                foreach (var step in path.Skip(1))
+                    owner = owner == null ? null : Fields(owner.GetType()).FirstOrDefault(f => f.Name == step)?.GetValue(owner);
+                var field = owner == null ? null : Fields(owner.GetType()).FirstOrDefault(f => f.Name == name);
                 if (field == null) continue;
                 if (!TryParse(Arg(a, 1, "value"), field.FieldType, out var value))
                     throw new ArgumentException("not a " + field.FieldType.Name + ": " + a[1]);
-                field.SetValue(component, value);
+                field.SetValue(owner, value);
                 return;
             }
             throw new ArgumentException("no field " + target);
@@ -347,7 +355,8 @@ namespace Host
             value = null;
             try
             {
-                if (text == "null" && !t.IsValueType) return true;
+                if (text == "null" && (!t.IsValueType || Nullable.GetUnderlyingType(t) != null)) return true;
+                t = Nullable.GetUnderlyingType(t) ?? t;
                 if (t == typeof(string)) value = text;
                 else if (t == typeof(bool)) value = bool.Parse(text);
                 else if (t.IsEnum) value = Enum.Parse(t, text, true);
@@ -359,11 +368,46 @@ namespace Host
                     if (q.Length != 4) return false;
                     value = new Quaternion(q[0], q[1], q[2], q[3]);
                 }
+                else if (t == typeof(Vector2))
+                {
+                    var v = text.Split(',').Select(ParseFloat).ToArray();
+                    if (v.Length != 2) return false;
+                    value = new Vector2(v[0], v[1]);
+                }
                 else if (t == typeof(GameObject)) value = Get(text);
+                // A data asset (a grasp DB, a recording) or raw bytes: read from the file named.
+                else if (t == typeof(byte[])) value = File.ReadAllBytes(text);
+                else if (typeof(ScriptableObject).IsAssignableFrom(t) && t.GetField("m_content")?.FieldType == typeof(byte[]))
+                {
+                    value = ScriptableObject.CreateInstance(t);
+                    t.GetField("m_content").SetValue(value, File.ReadAllBytes(text));
+                }
                 else if (typeof(Component).IsAssignableFrom(t))
                 {
-                    value = Get(text).GetComponents<Component>().FirstOrDefault(t.IsInstanceOfType);
+                    // name#n: the object's n-th component of that type (from 0), e.g. a second articulation.
+                    int hash = text.LastIndexOf('#');
+                    int index = hash > 0 ? int.Parse(text.Substring(hash + 1), Inv) : 0;
+                    value = Get(hash > 0 ? text.Substring(0, hash) : text).GetComponents<Component>()
+                        .Where(t.IsInstanceOfType).Skip(index).FirstOrDefault();
                     if (value == null) return false;
+                }
+                // Another asset (a profile): loaded from Resources by its path.
+                else if (typeof(ScriptableObject).IsAssignableFrom(t))
+                {
+                    value = Resources.Load(text);
+                    if (!t.IsInstanceOfType(value)) return false;
+                }
+                // A serializable settings class (a sensor setup, affordances): field=value;field=value.
+                else if (t.IsClass && t.IsSerializable && text.Contains('='))
+                {
+                    value = Activator.CreateInstance(t);
+                    foreach (var pair in text.Split(';'))
+                    {
+                        int eq = pair.IndexOf('=');
+                        var field = eq > 0 ? t.GetField(pair.Substring(0, eq)) : null;
+                        if (field == null || !TryParse(pair.Substring(eq + 1), field.FieldType, out var fieldValue)) return false;
+                        field.SetValue(value, fieldValue);
+                    }
                 }
                 else return false;
                 return true;

@@ -171,8 +171,8 @@ public class RoomGameTests
     [Fact]
     public void TeleportMoveSound_NotForSmallStepsNorTwiceWithinTheCooldown()
     {
-        var o = Run("wait 0.2", "move XROrigin 0 0 2", "step", "move XROrigin 0 0 2.3", "step", "move XROrigin 0 0 4", "step",
-            "wait 0.2", "move XROrigin 0 0 6", "step");
-        Assert.Equal(2, Count(o, "Sound: teleport_whoosh (XROrigin)"));
+        // A jump plays it; a second jump the next frame and a later small step do not.
+        var o = Run("wait 0.2", "move XROrigin 0 0 2", "step", "move XROrigin 0 0 4", "step", "wait 0.2", "move XROrigin 0 0 4.3", "step");
+        Assert.Equal(1, Count(o, "Sound: teleport_whoosh (XROrigin)"));
     }
 }

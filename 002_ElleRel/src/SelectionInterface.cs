@@ -508,7 +508,6 @@ namespace ElleRel
             {
                 VG_Debug.LogWarning("Error loading profile resource VG_CP_Telmevik.Replay.");
             }
-            VG_Debug.Log("[ElleRel] Registering Replay avatar with ID: " + avatar.m_avatarID + "/" + avatarHandle.m_avatarID + " failed.");
             // On failure the avatar is removed again, so a later call with the same mesh starts
             // fresh.
             if (RegisterRig(avatarHandle, replaySetup, null) != VG_ReturnCode.SUCCESS)
@@ -2287,6 +2286,8 @@ namespace ElleRel
             // This event is raised for every path that gets here, including when neither branch
             // above ran.
             VG_Controller.OnObjectJointChangedOnJointConfig.Invoke(VG_SelectedObject.m_jointConfig);
+            // Recovered: the object is at its original joint again.
+            VG_SelectedObject.m_changeArticulationBy = VG_ChangeArticulationBy.NoChange;
 
             return VG_ReturnCode.SUCCESS;
         }

@@ -438,7 +438,7 @@ namespace ElleRel
             if (modeChanged && m_selectedObject != null && !IsHolding(m_formerMode) && IsHolding(m_mode))
             {
                 VG_Controller.OnObjectGrasped.Invoke(this);
-                m_velocityTracker.Start();
+                m_velocityTracker.Start(m_selectedObject);
             }
 
             if (modeChanged && m_formerMode != VG_InteractionMode.EMPTY && m_mode == VG_InteractionMode.EMPTY)

@@ -696,6 +696,11 @@ namespace ElleRel
 
 #endregion
         /// <summary>
+        /// Keeps the delegate handed to the native side alive for as long as it may call back.
+        /// </summary>
+        private static readonly VG_Interface.DebugDelegate s_debugCallback = Interface.CallBackFunction;
+
+        /// <summary>
         /// Overrides the base Initialize. It sets up the debug callback and then the log file, so
         /// messages raised while the file is being set are already routed.
         /// </summary>
@@ -704,7 +709,7 @@ namespace ElleRel
             // Hands the native side a raw function pointer made from a delegate that wraps
             // Interface.CallBackFunction, so native diagnostic messages come back into managed
             // code.
-            DLLvgsSetDebugFunction(Marshal.GetFunctionPointerForDelegate(new VG_Interface.DebugDelegate(Interface.CallBackFunction)));
+            DLLvgsSetDebugFunction(Marshal.GetFunctionPointerForDelegate(s_debugCallback));
             // Names the log file that native diagnostics are written to. The name goes through
             // ConversionHelper.StringToByteArray because the binding at line 108 takes an IntPtr,
             // not a managed string.

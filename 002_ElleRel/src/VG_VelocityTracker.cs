@@ -39,9 +39,12 @@ namespace ElleRel
         /// <summary>
         /// Clearing the buffers keeps velocities from an earlier grab out of the new average.
         /// </summary>
-        public void Start()
+        public void Start(Transform obj)
         {
             m_isRunning = true;
+            // The first velocity is measured from where the object is now.
+            m_position = obj.position;
+            m_rotation = obj.rotation;
             System.Array.Clear(m_times, 0, m_maxFrames);
             System.Array.Clear(m_velocities, 0, m_maxFrames);
             System.Array.Clear(m_angularVelocities, 0, m_maxFrames);

@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine's physics components (UnityEngine), written for this program:
 // rigid and articulation bodies, joints and colliders as the program uses them. There is no
 // physics simulation: bodies keep their settings and velocities, MovePosition/MoveRotation move
-// the body's Transform, and collision messages come from the host (EngineHost.CollisionEnter).
+// the body's Transform (a body joined to it by a FixedJoint moves along), and collision messages
+// come from the host (EngineHost.CollisionEnter).
 using System;
 
 namespace UnityEngine
@@ -56,13 +57,13 @@ namespace UnityEngine
         /// <summary>Moves the body to a world position.</summary>
         public void MovePosition(Vector3 position)
         {
-            transform.position = position;
+            FixedJoint.Move(this, () => transform.position = position);
         }
 
         /// <summary>Turns the body to a world rotation.</summary>
         public void MoveRotation(Quaternion rot)
         {
-            transform.rotation = rot;
+            FixedJoint.Move(this, () => transform.rotation = rot);
         }
     }
 
@@ -112,6 +113,32 @@ namespace UnityEngine
 
     public partial class FixedJoint : Joint
     {
+        /// <summary>The connected body and its pose in this body's frame when it was first moved with it.</summary>
+        private Rigidbody m_held;
+        private Matrix4x4 m_heldPose;
+
+        /// <summary>Runs a move of body; the rigid bodies its fixed joints connect keep their pose relative to it.</summary>
+        internal static void Move(Rigidbody body, Action move)
+        {
+            FixedJoint[] joints = body.GetComponents<FixedJoint>();
+            foreach (FixedJoint joint in joints)
+            {
+                if (joint.connectedBody != null && joint.connectedBody != joint.m_held)
+                {
+                    joint.m_held = joint.connectedBody;
+                    joint.m_heldPose = body.transform.worldToLocalMatrix * joint.m_held.transform.localToWorldMatrix;
+                }
+            }
+            move();
+            foreach (FixedJoint joint in joints)
+            {
+                if (joint.connectedBody != null)
+                {
+                    Matrix4x4 pose = body.transform.localToWorldMatrix * joint.m_heldPose;
+                    joint.connectedBody.transform.SetPositionAndRotation(pose.GetColumn(3), pose.rotation);
+                }
+            }
+        }
     }
 
     /// <summary>A sphere-shaped collider (the collider of a sphere primitive).</summary>

@@ -62,7 +62,7 @@ enum : int32_t
 };
 enum : int32_t { kLeft = 1, kRight = 2 };
 enum : int32_t { kWrist = 0 };
-enum : int32_t { kModeEmpty = 0, kModeHold = 4, kModeHoldMultihand = 5 };
+enum : int32_t { kModeEmpty = 0, kModeGrasp = 2, kModeHold = 4, kModeHoldMultihand = 5 };
 enum : int32_t { kFloating = 0, kRevolute = 1, kPrismatic = 2, kCone = 3, kPlanar = 4, kFixed = 5, kRoot = 6 };
 enum : int32_t { kMotionLimited = 0 };
 enum : int32_t { kLabelSucceeded = 0, kLabelPrimary = 1, kLabelDisabled = 2 };
@@ -261,6 +261,7 @@ struct Hand
     bool active = true, input = false, blockRelease = false, mustOpen = false, hasGesture = false;
     float grab = 0, grabPrev = 0, grabVel = 0, liftY = 0;
     int32_t mode = kModeEmpty, selected = -1, held = -1, upstream = -1, gesture = 0, currentGrasp = -1;
+    long switchStep = -2;   // step at which the hand switched from one held object to another
     float rel[16];
     Hand() { identity(rel); }
 };
@@ -1026,6 +1027,24 @@ API int32_t vgsSetExternalAvatarPoses(int32_t avatarID, void* transforms, uint32
     if (!a) return UNKNOWN_AVATAR;
     (void)setFingers;
     copyBones(*a, transforms, n);
+    // A tracked hand's wrist lands at the sensor pose moved by the sensor's local offset (the
+    // inverse of vgsGetSensorPose); its fingers go along.
+    auto offset = a->offset.find(a->sensor1);
+    for (int32_t side : { kLeft, kRight })
+    {
+        Hand* h = findHand(avatarID, side);
+        Bone* w = findBone(*a, wristOf(*a, side));
+        if (offset == a->offset.end() || !h || !h->input || !w) continue;
+        Pose in = toPose(w->m);
+        Pose d = compose(compose(in, toPose(offset->second.data())), inverse(in));
+        for (std::vector<int32_t> todo{ w->id }; !todo.empty();)
+        {
+            Bone* b = findBone(*a, todo.back());
+            todo.pop_back();
+            fromPose(compose(d, toPose(b->m)), b->m);
+            for (int32_t c : childrenOf(*a, b->id)) todo.push_back(c);
+        }
+    }
     return SUCCESS;
 }
 API int32_t vgsSetPhysicalHandTransforms(int32_t avatarID, void* transforms, uint32_t n) { return vgsSetExternalAvatarPoses(avatarID, transforms, n, 1); }
@@ -1282,7 +1301,9 @@ static void updateModes()
     for (auto& kv : E.hands)
     {
         Hand& h = kv.second;
-        h.mode = h.held == -1 ? kModeEmpty : heldElsewhere(h.held, &h) ? kModeHoldMultihand : kModeHold;
+        // A hand that switched objects grasps the new one until the next step has been read.
+        h.mode = h.held == -1 ? kModeEmpty : h.switchStep >= E.step - 1 ? kModeGrasp
+               : heldElsewhere(h.held, &h) ? kModeHoldMultihand : kModeHold;
     }
 }
 API int32_t vgsGetInteractionMode(int32_t avatarID, int32_t side)
@@ -1359,7 +1380,7 @@ static int32_t putInHand(int32_t avatarID, int32_t side, int32_t objectID, bool 
     Pose wrist;
     if (!h || !wristPose(*a, side, wrist)) return INVALID_LIMB;
     if (!o) return INVALID_OBJECT;
-    if (h->held != -1 && h->held != objectID) releaseHand(*h);
+    if (h->held != -1 && h->held != objectID) { releaseHand(*h); h->switchStep = E.step; }
     take(*h, side, *o, wrist, jump);
     carry(*h, *o, wrist);
     updateModes();
