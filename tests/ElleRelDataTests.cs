@@ -17,17 +17,17 @@ public class ElleRelDataTests : IDisposable
 {
     readonly StringWriter log = new StringWriter();
     readonly string dir = Path.Combine(Path.GetTempPath(), "ellerel-data-" + Guid.NewGuid().ToString("N"));
-    readonly Session s;
-    readonly int avatar, replay;
+    Session s;
     UnityAction onPost = () => { };
 
     public ElleRelDataTests()
     {
         Directory.CreateDirectory(dir);
         s = new Session(log);
-        avatar = s.Find("Rig").GetComponent<SkinnedMeshRenderer>().GetInstanceID();
-        replay = s.Find("ReplayRig").GetComponent<SkinnedMeshRenderer>().GetInstanceID();
     }
+
+    int avatar => s.Find("Rig").GetComponent<SkinnedMeshRenderer>().GetInstanceID();
+    int replay => s.Find("ReplayRig").GetComponent<SkinnedMeshRenderer>().GetInstanceID();
 
     public void Dispose()
     {
@@ -96,7 +96,7 @@ public class ElleRelDataTests : IDisposable
         Assert.Equal(new[] { "ARGUMENT_ERROR", "SUCCESS", $"SUCCESS, avatarID = {replay}" }, Results($"call VG_Controller.LoadRecording {file}.missing",
             $"call VG_Controller.LoadRecording {file}", "call VG_Controller.GetReplayAvatarID"));
         Assert.Contains("Warning: Cannot find recording file.", log.ToString());
-        Assert.Contains("p_right = (10, 0.9, 0)", Results($"call VG_Controller.GetReplayStartWristPose {replay} null")[0]);
+        Assert.Contains("p_right = (10, 1, 0)", Results($"call VG_Controller.GetReplayStartWristPose {replay} null")[0]);
 
         seen.Clear();
         watched = T("ReplayWrist_R");
@@ -176,6 +176,16 @@ public class ElleRelDataTests : IDisposable
         Assert.Contains("ManualAssignBones -> false", output);
         Assert.Contains("Error: Bone Middle0_R (Middle0_R) is not below the RIGHT wrist Wrist_R.", output);
         Assert.DoesNotContain("Index0_R (", output);
+    }
+
+    [Fact]
+    public void GraspDB_IsKeyedByTheObjectsShapeAndScale_SoItCarriesOverToTheNextRun()
+    {
+        string db = Path.Combine(dir, "grasps.db");
+        Run("hand right 10 1 0 grab 1", "wait 0.1", $"call VG_Controller.EditGrasp {avatar} RIGHT ADD_CURRENT", $"call VG_Controller.SaveState {db}");
+        s = new Session(log);
+        Assert.Equal(new[] { "0", "SUCCESS", "1", "0" }, Results($"call VG_Controller.GetNumGraspsInDB Cube {avatar} RIGHT",
+            $"call VG_Controller.LoadGraspDB {db}", $"call VG_Controller.GetNumGraspsInDB Cube {avatar} RIGHT", $"call VG_Controller.GetNumGraspsInDB Drawer {avatar} RIGHT"));
     }
 
     [Fact]

@@ -605,6 +605,8 @@ API int32_t vgsSetObjectPoseAndParent(void* t, int32_t skipLinked, int32_t onlyG
     (void)skipLinked;
     if (!onlyGlobal) o->parent = R(t)->parent;
     storeWorld(*o, R(t)->m);
+    // A jointed object held at a joint state by vgsSetObjectJointState stays at that state.
+    if (o->poseExternal && isJointed(o->cur.type)) applyJointState(*o, o->state1, o->state2);
     return SUCCESS;
 }
 API int32_t vgsUpdateObjectLocalPoses()
