@@ -334,6 +334,11 @@ namespace Host
                 case UnityEngine.Object o: return o ? o.name : "null";
                 case IFormattable x when v.GetType().IsPrimitive || v is Enum: return x.ToString(null, Inv);
                 case IEnumerable e: return "[" + string.Join(", ", e.Cast<object>().Select(x => Format(x, quote))) + "]";
+                // A plain class of the program (e.g. a hand's status) shows its public values.
+                case object o when o.GetType().IsClass && o.GetType().Assembly == typeof(TaskManager).Assembly:
+                    return "{" + string.Join(", ", o.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance)
+                        .Where(f => Shown(f.FieldType) || typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType))
+                        .Select(f => f.Name + "=" + Format(f.GetValue(o), true))) + "}";
             }
             var member = ValueMember(v.GetType());
             if (member is PropertyInfo pi) return Format(pi.GetValue(v));
