@@ -8,9 +8,6 @@ using System.Runtime.InteropServices;
 using System.Text;
 using UnityEngine;
 
-// The tests check the SDK's internal rules directly.
-[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Tests")]
-
 namespace ElleRel.Helpers
 {
     /// <summary>
