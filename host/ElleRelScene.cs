@@ -12,7 +12,6 @@ namespace Host
     public static class ElleRelScene
     {
         public const string Profile = "VG_ControllerProfiles/VG_CP_XRHand";
-        public const string ReplayProfile = "VG_ControllerProfiles/VG_CP_Telmevik.Replay";
 
         static readonly string[] Fingers = { "Thumb", "Index", "Middle", "Ring", "Pinky" };
 

@@ -25,8 +25,6 @@ namespace Unity.Collections
 
         public int Length => m_items == null ? 0 : m_items.Length;
 
-        public bool IsCreated => m_items != null;
-
         public T this[int index]
         {
             get

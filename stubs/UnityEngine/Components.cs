@@ -1,7 +1,5 @@
 // Stand-in for the Unity engine (AudioSource, AudioClip, Camera, Collider, Renderer),
-// written for this program: the audio source records and prints what it plays.
-using System.Collections.Generic;
-
+// written for this program: the audio source prints what it plays.
 namespace UnityEngine
 {
     /// <summary>A sound asset; the host makes one with AudioClip.Create(name).</summary>
@@ -9,42 +7,20 @@ namespace UnityEngine
     {
         AudioClip() { }
 
-        public float length { get; private set; }
-        public int samples { get; private set; }
-        public int channels { get; private set; } = 1;
-        public int frequency { get; private set; } = 44100;
-
         public static AudioClip Create(string name) => new AudioClip { name = name };
-
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
-            new AudioClip
-            {
-                name = name,
-                samples = lengthSamples,
-                channels = channels,
-                frequency = frequency,
-                length = frequency > 0 ? (float)lengthSamples / frequency : 0f,
-            };
     }
 
     public partial class AudioBehaviour : Behaviour
     {
     }
 
-    /// <summary>Plays clips: each start is recorded in playedClips and printed as "Sound: clip (object)".</summary>
+    /// <summary>Plays clips: each start is printed as "Sound: clip (object)".</summary>
     public sealed partial class AudioSource : AudioBehaviour
     {
-        readonly List<AudioClip> m_played = new List<AudioClip>();
-
         public AudioClip clip { get; set; }
-        public float volume { get; set; } = 1f;
-        public bool loop { get; set; }
 
         /// <summary>True after Play() of a clip until Stop().</summary>
         public bool isPlaying { get; private set; }
-
-        /// <summary>Every clip this source has started, in order.</summary>
-        public IReadOnlyList<AudioClip> playedClips => m_played;
 
         public void Play()
         {
@@ -53,9 +29,7 @@ namespace UnityEngine
             Record(clip);
         }
 
-        public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
-
-        public void PlayOneShot(AudioClip clip, float volumeScale)
+        public void PlayOneShot(AudioClip clip)
         {
             if (!clip || !isActiveAndEnabled) return;
             Record(clip);
@@ -67,14 +41,11 @@ namespace UnityEngine
             EngineHost.Print($"Sound stopped: {name}");
         }
 
-        public void Pause() => isPlaying = false;
-
         /// <summary>A disabled or deactivated source falls silent.</summary>
         void OnDisable() => isPlaying = false;
 
         void Record(AudioClip c)
         {
-            m_played.Add(c);
             EngineHost.Print($"Sound: {c.name} ({name})");
         }
     }
@@ -89,12 +60,6 @@ namespace UnityEngine
     {
         public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
-
-        /// <summary>World-space box around the collider.</summary>
-        public Bounds bounds => GetWorldBounds();
-
-        /// <summary>Without a shape: a point at the transform's position (shaped colliders override it).</summary>
-        internal virtual Bounds GetWorldBounds() => new Bounds(transform.position, Vector3.zero);
     }
 
     /// <summary>Base of the renderers (mesh, skinned, line renderers are in the rendering stand-in file).</summary>

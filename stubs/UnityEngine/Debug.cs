@@ -14,8 +14,7 @@ namespace UnityEngine
         public static void LogWarning(object message, Object context) => LogWarning(message);
         public static void LogError(object message) => EngineHost.Print("Error: " + Text(message));
         public static void LogError(object message, Object context) => LogError(message);
-        public static void LogException(Exception exception) => LogError($"{exception.GetType().Name}: {exception.Message}");
-        public static void LogException(Exception exception, Object context) => LogException(exception);
+        public static void LogException(Exception exception, Object context) => LogError($"{exception.GetType().Name}: {exception.Message}");
     }
 
     public abstract partial class PropertyAttribute : Attribute
@@ -68,19 +67,8 @@ namespace UnityEngine
 
 namespace UnityEngine.Assertions
 {
-    public partial class AssertionException : Exception
-    {
-        public AssertionException(string message, string userMessage) : base(userMessage ?? message) { }
-    }
-
+    /// <summary>The program's files name this namespace but call none of its members.</summary>
     public static partial class Assert
     {
-        public static void IsTrue(bool condition) => IsTrue(condition, null);
-
-        public static void IsTrue(bool condition, string message)
-        {
-            if (!condition) throw new AssertionException("Value was False", message);
-        }
-
     }
 }

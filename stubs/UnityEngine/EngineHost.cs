@@ -13,23 +13,16 @@ namespace UnityEngine
     {
         internal static bool s_inFixedStep;
         internal static double s_time, s_unscaledTime, s_fixedTime;
-        internal static float s_deltaTime, s_unscaledDeltaTime;
+        internal static float s_deltaTime;
         internal static int s_frameCount;
-        static float s_timeScale = 1f;
 
         /// <summary>Scaled time at the start of the frame (the fixed step's time inside FixedUpdate).</summary>
         public static float time => (float)(s_inFixedStep ? s_fixedTime : s_time);
         /// <summary>Scaled frame time (fixedDeltaTime inside FixedUpdate).</summary>
         public static float deltaTime => s_inFixedStep ? fixedDeltaTime : s_deltaTime;
-        public static float unscaledTime => (float)s_unscaledTime;
-        public static float unscaledDeltaTime => s_unscaledDeltaTime;
-        public static float fixedTime => (float)s_fixedTime;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float timeScale { get => s_timeScale; set => s_timeScale = Math.Max(0f, value); }
-        public static int frameCount => s_frameCount;
         /// <summary>Unscaled time of the stepped clock (the host's frames are the only clock).</summary>
         public static float realtimeSinceStartup => (float)s_unscaledTime;
-        public static bool inFixedTimeStep => s_inFixedStep;
     }
 
     /// <summary>Base of the objects a coroutine can yield.</summary>
@@ -94,7 +87,6 @@ namespace UnityEngine
     {
         internal bool m_done;
         public bool isDone => m_done;
-        public float progress => m_done ? 1f : 0f;
     }
 
     public static partial class EngineHost
@@ -115,7 +107,7 @@ namespace UnityEngine
         }
 
         /// <summary>Length of one Frame() in unscaled seconds.</summary>
-        public static float FrameTime { get; set; } = 1f / 60f;
+        public const float FrameTime = 1f / 60f;
 
         /// <summary>Where the stand-in prints (Debug.Log, sounds, scene loads).</summary>
         public static Action<string> Output = Console.WriteLine;
@@ -135,12 +127,10 @@ namespace UnityEngine
             s_destroyQueue.Clear();
             s_physicsMessages.Clear();
             Time.s_time = Time.s_unscaledTime = Time.s_fixedTime = 0;
-            Time.s_deltaTime = Time.s_unscaledDeltaTime = 0f;
+            Time.s_deltaTime = 0f;
             Time.s_frameCount = 0;
             Time.s_inFixedStep = false;
-            Time.timeScale = 1f;
             Time.fixedDeltaTime = 0.02f;
-            FrameTime = 1f / 60f;
             SceneManagement.SceneManager.ResetScenes();
             SceneBuilder = null;
             ResetPackages();
@@ -182,8 +172,7 @@ namespace UnityEngine
         public static void Frame()
         {
             Time.s_frameCount++;
-            Time.s_unscaledDeltaTime = FrameTime;
-            Time.s_deltaTime = FrameTime * Time.timeScale;
+            Time.s_deltaTime = FrameTime;
             Time.s_unscaledTime += FrameTime;
             Time.s_time += Time.s_deltaTime;
 
@@ -231,16 +220,13 @@ namespace UnityEngine
         /// <summary>Frame() repeatedly until that much scaled time has passed.</summary>
         public static void Step(float seconds)
         {
-            // With time stopped (timeScale 0) the unscaled clock is the measure.
-            double start = Time.s_time, startUnscaled = Time.s_unscaledTime;
-            while (Time.timeScale > 0f ? Time.s_time - start < seconds - 1e-6 : Time.s_unscaledTime - startUnscaled < seconds - 1e-6)
+            double start = Time.s_time;
+            while (Time.s_time - start < seconds - 1e-6)
                 Frame();
         }
 
         /// <summary>The target's scripts get OnTriggerEnter(other) at the next physics step.</summary>
         public static void TriggerEnter(GameObject target, Collider other) => s_physicsMessages.Add((target, "OnTriggerEnter", other));
-
-        public static void TriggerExit(GameObject target, Collider other) => s_physicsMessages.Add((target, "OnTriggerExit", other));
 
         /// <summary>The target's scripts get OnCollisionEnter(collision with other) at the next physics step.</summary>
         public static void CollisionEnter(GameObject target, Collider other) =>
@@ -345,12 +331,12 @@ namespace UnityEngine
                 SendMessage(b, "OnDisable");
             }
             // Coroutines stop when the object is deactivated (not when the script is disabled).
-            if (!active && b is MonoBehaviour mb) StopCoroutines(mb, null);
+            if (!active && b is MonoBehaviour mb) StopCoroutines(mb);
         }
 
         // ---- destruction ----
 
-        internal static void QueueDestroy(Object obj, float delay) => s_destroyQueue.Add((obj, Time.s_time + delay));
+        internal static void QueueDestroy(Object obj) => s_destroyQueue.Add((obj, Time.s_time));
 
         static void ProcessDestroyQueue()
         {
@@ -419,7 +405,7 @@ namespace UnityEngine
             c.m_destroyed = true;
             if (c is MonoBehaviour mb)
             {
-                StopCoroutines(mb, null);
+                StopCoroutines(mb);
                 s_invokes.RemoveAll(i => i.owner == mb);
             }
         }
@@ -442,10 +428,10 @@ namespace UnityEngine
             s_coroutines.Remove(co);
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner, IEnumerator routine)
+        internal static void StopCoroutines(MonoBehaviour owner)
         {
             foreach (Coroutine co in s_coroutines.ToArray())
-                if (co.m_owner == (object)owner && (routine == null || co.m_routine == routine)) StopCoroutine(co);
+                if (co.m_owner == (object)owner) StopCoroutine(co);
         }
 
         /// <summary>Runs the coroutine until it yields something to wait for, or ends.</summary>
@@ -531,7 +517,7 @@ namespace UnityEngine
         }
 
         internal static void CancelInvoke(MonoBehaviour owner, string method) =>
-            s_invokes.RemoveAll(i => i.owner == owner && (method == null || i.method == method));
+            s_invokes.RemoveAll(i => i.owner == owner && i.method == method);
 
         static void RunInvokes()
         {

@@ -9,7 +9,6 @@ namespace UnityEngine.Events
     public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
     public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
-    public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 
     /// <summary>Listener list shared by the event arities; removal is by delegate equality.</summary>
     [Serializable]
@@ -30,10 +29,6 @@ namespace UnityEngine.Events
 
         /// <summary>A copy, so listeners added or removed during the call take effect on the next one.</summary>
         internal Delegate[] Listeners => m_listeners.ToArray();
-
-        public void RemoveAllListeners() => m_listeners.Clear();
-
-        public int GetPersistentEventCount() => 0;
     }
 
     [Serializable]

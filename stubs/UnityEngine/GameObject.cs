@@ -14,8 +14,6 @@ namespace UnityEngine
         internal bool m_activeSelf = true;
         internal Transform m_transform;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name)
         {
             this.name = name;
@@ -29,7 +27,6 @@ namespace UnityEngine
         public GameObject gameObject => this;
         public string tag { get; set; } = "Untagged";
         public bool isStatic { get; set; }
-        public bool activeSelf => m_activeSelf;
 
         /// <summary>False when this object or any ancestor is inactive.</summary>
         public bool activeInHierarchy
@@ -97,19 +94,7 @@ namespace UnityEngine
             return component != null;
         }
 
-        public bool TryGetComponent(Type type, out Component component)
-        {
-            component = GetComponent(type);
-            return component != null;
-        }
-
         public T[] GetComponents<T>() => m_components.Where(c => !c.m_destroyed).OfType<T>().ToArray();
-
-        public Component[] GetComponents(Type type) => m_components.Where(c => !c.m_destroyed && type.IsInstanceOfType(c)).ToArray();
-
-        public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
-
-        public T GetComponentInChildren<T>(bool includeInactive) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
 
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
 
@@ -127,14 +112,6 @@ namespace UnityEngine
             found.AddRange(t.m_gameObject.GetComponents<T>());
             foreach (Transform child in t.m_children.ToArray()) CollectInChildren(child, includeInactive, found);
         }
-
-        /// <summary>First T on this object or an ancestor (active ones only).</summary>
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = m_transform; t != null; t = t.m_parent)
-                if (t.m_gameObject.activeInHierarchy && t.m_gameObject.TryGetComponent(out T found)) return found;
-            return default;
-        }
     }
 
     public partial class Component : Object
@@ -143,20 +120,22 @@ namespace UnityEngine
 
         public GameObject gameObject => m_gameObject;
         public Transform transform => m_gameObject?.m_transform;
-        public string tag { get => m_gameObject.tag; set => m_gameObject.tag = value; }
         public bool CompareTag(string tag) => m_gameObject.CompareTag(tag);
 
         public T GetComponent<T>() => m_gameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => m_gameObject.GetComponent(type);
         public bool TryGetComponent<T>(out T component) => m_gameObject.TryGetComponent(out component);
-        public bool TryGetComponent(Type type, out Component component) => m_gameObject.TryGetComponent(type, out component);
         public T[] GetComponents<T>() => m_gameObject.GetComponents<T>();
-        public Component[] GetComponents(Type type) => m_gameObject.GetComponents(type);
-        public T GetComponentInChildren<T>() => m_gameObject.GetComponentInChildren<T>();
-        public T GetComponentInChildren<T>(bool includeInactive) => m_gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>() => m_gameObject.GetComponentsInChildren<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive) => m_gameObject.GetComponentsInChildren<T>(includeInactive);
-        public T GetComponentInParent<T>() => m_gameObject.GetComponentInParent<T>();
+        public T GetComponentInChildren<T>(bool includeInactive) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
+
+        /// <summary>First T on this object or an ancestor (active ones only).</summary>
+        public T GetComponentInParent<T>()
+        {
+            for (Transform t = transform; t != null; t = t.m_parent)
+                if (t.m_gameObject.activeInHierarchy && t.m_gameObject.TryGetComponent(out T found)) return found;
+            return default;
+        }
     }
 
     /// <summary>A component that can be enabled; scripts get OnEnable/OnDisable and Update only while enabled and active.</summary>
@@ -196,19 +175,8 @@ namespace UnityEngine
             return EngineHost.StartCoroutine(this, routine);
         }
 
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null && routine.m_owner == this) EngineHost.StopCoroutine(routine);
-        }
-
-        public void StopCoroutine(IEnumerator routine) => EngineHost.StopCoroutines(this, routine);
-
-        public void StopAllCoroutines() => EngineHost.StopCoroutines(this, null);
-
         /// <summary>Calls the named method (any accessibility, no parameters) after time seconds of scaled time.</summary>
         public void Invoke(string methodName, float time) => EngineHost.AddInvoke(this, methodName, time);
-
-        public void CancelInvoke() => EngineHost.CancelInvoke(this, null);
 
         public void CancelInvoke(string methodName) => EngineHost.CancelInvoke(this, methodName);
 

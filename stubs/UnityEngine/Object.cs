@@ -90,19 +90,15 @@ namespace UnityEngine
         public override int GetHashCode() => m_instanceId;
         public override string ToString() => IsNull(this) ? "null" : $"{name} ({GetType().FullName})";
 
-        /// <summary>Destroys the object at the end of the frame (or after t seconds).</summary>
-        public static void Destroy(Object obj) => Destroy(obj, 0f);
-
-        public static void Destroy(Object obj, float t)
+        /// <summary>Destroys the object at the end of the frame.</summary>
+        public static void Destroy(Object obj)
         {
             if (IsNull(obj)) return;
-            EngineHost.QueueDestroy(obj, t);
+            EngineHost.QueueDestroy(obj);
         }
 
         /// <summary>Destroys the object at once: OnDisable/OnDestroy run now and it equals null from here on.</summary>
-        public static void DestroyImmediate(Object obj) => DestroyImmediate(obj, false);
-
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
+        public static void DestroyImmediate(Object obj)
         {
             if (IsNull(obj)) return;
             EngineHost.DestroyNow(obj);

@@ -144,37 +144,12 @@ namespace UnityEngine
     /// <summary>A sphere-shaped collider (the collider of a sphere primitive).</summary>
     public partial class SphereCollider : Collider
     {
-        public Vector3 center { get; set; }
         public float radius { get; set; } = 0.5f;
-
-        internal override Bounds GetWorldBounds()
-        {
-            Vector3 s = transform.lossyScale;
-            float r = radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Max(Mathf.Abs(s.y), Mathf.Abs(s.z)));
-            Vector3 c = Matrix4x4.TRS(transform.position, transform.rotation, s).MultiplyPoint3x4(center);
-            return new Bounds(c, new Vector3(2f * r, 2f * r, 2f * r));
-        }
     }
 
     /// <summary>A box-shaped collider (the collider of a cube primitive).</summary>
     public partial class BoxCollider : Collider
     {
-        public Vector3 center { get; set; }
-        public Vector3 size { get; set; } = Vector3.one;
-
-        internal override Bounds GetWorldBounds()
-        {
-            Matrix4x4 m = Matrix4x4.TRS(transform.position, transform.rotation, transform.lossyScale);
-            var corners = new Vector3[8];
-            for (int i = 0; i < 8; i++)
-            {
-                corners[i] = m.MultiplyPoint3x4(center + new Vector3(
-                    ((i & 1) == 0 ? -0.5f : 0.5f) * size.x,
-                    ((i & 2) == 0 ? -0.5f : 0.5f) * size.y,
-                    ((i & 4) == 0 ? -0.5f : 0.5f) * size.z));
-            }
-            return Mesh.BoundsOf(corners);
-        }
     }
 
     /// <summary>What a collision message carries: the other collider.</summary>

@@ -114,11 +114,6 @@ namespace UnityEngine
             m_positions[index] = position;
         }
 
-        public Vector3 GetPosition(int index)
-        {
-            return m_positions[index];
-        }
-
         public Color startColor { get; set; } = Color.white;
         public Color endColor { get; set; } = Color.white;
         public float widthMultiplier { get; set; } = 1f;

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine's XR input devices (UnityEngine.XR), written for this program:
 // the two hand controllers, whose pose and trigger the host sets (EngineHost.SetHandDevice) and
-// whose haptic impulses are recorded and printed.
+// whose haptic impulses are printed.
 using System.Collections.Generic;
 using System.Globalization;
 using UnityEngine.XR;
@@ -9,12 +9,9 @@ namespace UnityEngine
 {
     public static partial class EngineHost
     {
-        /// <summary>Every haptic impulse sent to a hand device, in order.</summary>
-        public static readonly List<(bool left, float amplitude, float duration)> HapticImpulses = new List<(bool left, float amplitude, float duration)>();
-
         /// <summary>
         /// Connects the left or right hand device (if it was not yet) and sets its pose and its
-        /// trigger value (0..1; the grip reads the same value).
+        /// trigger value (0..1).
         /// </summary>
         public static void SetHandDevice(bool left, Vector3 position, Quaternion rotation, float trigger)
         {
@@ -54,8 +51,6 @@ namespace UnityEngine.XR
         public static InputFeatureUsage<Vector3> devicePosition = new InputFeatureUsage<Vector3>("DevicePosition");
         public static InputFeatureUsage<Quaternion> deviceRotation = new InputFeatureUsage<Quaternion>("DeviceRotation");
         public static InputFeatureUsage<float> trigger = new InputFeatureUsage<float>("Trigger");
-        public static InputFeatureUsage<float> grip = new InputFeatureUsage<float>("Grip");
-        public static InputFeatureUsage<bool> triggerButton = new InputFeatureUsage<bool>("TriggerButton");
     }
 
     public static class InputDevices
@@ -87,19 +82,15 @@ namespace UnityEngine.XR
             state.trigger = Mathf.Clamp01(trigger);
         }
 
-        /// <summary>Disconnects both hands and forgets the impulses sent.</summary>
+        /// <summary>Disconnects both hands.</summary>
         internal static void Clear()
         {
             s_hands.Clear();
-            EngineHost.HapticImpulses.Clear();
         }
     }
 
     public struct InputDevice
     {
-        /// <summary>A trigger value at or above this counts as the trigger button pressed.</summary>
-        private const float k_buttonThreshold = 0.5f;
-
         private readonly XRNode m_node;
 
         internal InputDevice(XRNode node)
@@ -136,29 +127,18 @@ namespace UnityEngine.XR
         public bool TryGetFeatureValue(InputFeatureUsage<float> usage, out float value)
         {
             value = 0f;
-            if (!TryGetState(usage.name, CommonUsages.trigger.name, out InputDevices.HandState state)
-                && !TryGetState(usage.name, CommonUsages.grip.name, out state))
+            if (!TryGetState(usage.name, CommonUsages.trigger.name, out InputDevices.HandState state))
                 return false;
             value = state.trigger;
             return true;
         }
 
-        public bool TryGetFeatureValue(InputFeatureUsage<bool> usage, out bool value)
-        {
-            value = false;
-            if (!TryGetState(usage.name, CommonUsages.triggerButton.name, out InputDevices.HandState state))
-                return false;
-            value = state.trigger >= k_buttonThreshold;
-            return true;
-        }
-
-        /// <summary>Records and prints the impulse; false when the device is not connected.</summary>
+        /// <summary>Prints the impulse; false when the device is not connected.</summary>
         public bool SendHapticImpulse(uint channel, float amplitude, float duration = 1f)
         {
             if (!isValid)
                 return false;
             bool left = m_node == XRNode.LeftHand;
-            EngineHost.HapticImpulses.Add((left, amplitude, duration));
             EngineHost.Output("Haptics: " + (left ? "left" : "right") + " "
                 + amplitude.ToString(CultureInfo.InvariantCulture) + " "
                 + duration.ToString(CultureInfo.InvariantCulture));

@@ -26,7 +26,6 @@ namespace UnityEngine
             if (!CanInteract(interactor, interactable)) return false;
             var args = new SelectEnterEventArgs { interactorObject = interactor, interactableObject = interactable };
             interactable.m_selectCount++;
-            if (interactor) interactor.m_interactablesSelected.Add(interactable);
             if (interactor) interactor.RaiseSelectEntered(args);
             interactable.RaiseSelectEntered(args);
             return true;
@@ -37,7 +36,6 @@ namespace UnityEngine
             if (!interactable) return false;
             var args = new SelectExitEventArgs { interactorObject = interactor, interactableObject = interactable };
             interactable.m_selectCount = Math.Max(0, interactable.m_selectCount - 1);
-            if (interactor) interactor.m_interactablesSelected.Remove(interactable);
             if (interactor) interactor.RaiseSelectExited(args);
             interactable.RaiseSelectExited(args);
             return true;
@@ -109,15 +107,9 @@ namespace UnityEngine.XR.Interaction.Toolkit
     }
 
     public partial class SelectEnterEventArgs : BaseInteractionEventArgs { }
-    public partial class SelectExitEventArgs : BaseInteractionEventArgs
-    {
-        public bool isCanceled { get; set; }
-    }
+    public partial class SelectExitEventArgs : BaseInteractionEventArgs { }
     public partial class HoverEnterEventArgs : BaseInteractionEventArgs { }
-    public partial class HoverExitEventArgs : BaseInteractionEventArgs
-    {
-        public bool isCanceled { get; set; }
-    }
+    public partial class HoverExitEventArgs : BaseInteractionEventArgs { }
     public partial class ActivateEventArgs : BaseInteractionEventArgs { }
     public partial class DeactivateEventArgs : BaseInteractionEventArgs { }
 
@@ -144,7 +136,7 @@ namespace UnityEngine.XR.Interaction.Toolkit.Locomotion
     {
         XROrigin m_xrOrigin;
 
-        /// <summary>The rig it moves: the one set, else the XR Origin above it or in the scene.</summary>
+        /// <summary>The rig it moves: the XR Origin above it or in the scene.</summary>
         public XROrigin xrOrigin
         {
             get
@@ -153,7 +145,6 @@ namespace UnityEngine.XR.Interaction.Toolkit.Locomotion
                 if (!m_xrOrigin) m_xrOrigin = FindObjectOfType<XROrigin>();
                 return m_xrOrigin;
             }
-            set => m_xrOrigin = value;
         }
     }
 }
@@ -174,7 +165,6 @@ namespace UnityEngine.XR.Interaction.Toolkit.Interactables
         public InteractionLayerMask interactionLayers { get; set; } = 1;
         public List<Collider> colliders { get; } = new List<Collider>();
         public bool isSelected => m_selectCount > 0;
-        public bool isHovered => m_hoverCount > 0;
 
         /// <summary>Collects the colliders below it when none were given.</summary>
         protected virtual void Awake()
@@ -199,30 +189,20 @@ namespace UnityEngine.XR.Interaction.Toolkit.Interactables
 
     public partial class XRSimpleInteractable : XRBaseInteractable { }
 
-    public partial class XRGrabInteractable : XRBaseInteractable { }
 }
 
 namespace UnityEngine.XR.Interaction.Toolkit.Interactors
 {
     public abstract partial class XRBaseInteractor : MonoBehaviour
     {
-        internal readonly List<XRBaseInteractable> m_interactablesSelected = new List<XRBaseInteractable>();
-        Transform m_attachTransform;
-
         public SelectEnterEvent selectEntered { get; set; } = new SelectEnterEvent();
         public SelectExitEvent selectExited { get; set; } = new SelectExitEvent();
         public HoverEnterEvent hoverEntered { get; set; } = new HoverEnterEvent();
         public HoverExitEvent hoverExited { get; set; } = new HoverExitEvent();
         public InteractionLayerMask interactionLayers { get; set; } = -1;
-        public IReadOnlyList<XRBaseInteractable> interactablesSelected => m_interactablesSelected;
-        public bool hasSelection => m_interactablesSelected.Count > 0;
 
-        /// <summary>Where a selected object is held; its own transform unless set.</summary>
-        public Transform attachTransform
-        {
-            get => m_attachTransform ? m_attachTransform : transform;
-            set => m_attachTransform = value;
-        }
+        /// <summary>Where a selected object is held: its own transform.</summary>
+        public Transform attachTransform => transform;
 
         protected virtual void OnSelectEntered(SelectEnterEventArgs args) => selectEntered?.Invoke(args);
         protected virtual void OnSelectExited(SelectExitEventArgs args) => selectExited?.Invoke(args);
@@ -235,9 +215,7 @@ namespace UnityEngine.XR.Interaction.Toolkit.Interactors
         internal void RaiseHoverExited(HoverExitEventArgs args) => OnHoverExited(args);
     }
 
-    public abstract partial class XRBaseInputInteractor : XRBaseInteractor { }
-
-    public partial class XRRayInteractor : XRBaseInputInteractor { }
+    public partial class XRRayInteractor : XRBaseInteractor { }
 
     /// <summary>Holds what it selects: the object is moved onto the socket's attach point.</summary>
     public partial class XRSocketInteractor : XRBaseInteractor
@@ -259,8 +237,6 @@ namespace UnityEngine.XR.Interaction.Toolkit.Locomotion.Teleportation
     public partial struct TeleportRequest
     {
         public Vector3 destinationPosition;
-        public Quaternion destinationRotation;
-        public float requestTime;
     }
 
     /// <summary>Moves the XR Origin to queued destinations, one per frame (in its Update).</summary>
@@ -300,7 +276,7 @@ namespace UnityEngine.XR.Interaction.Toolkit.Locomotion.Teleportation
 
         public TeleportTrigger teleportTrigger { get; set; } = TeleportTrigger.OnSelectExited;
 
-        /// <summary>The provider set, else the scene's, else one added to the XR Origin.</summary>
+        /// <summary>The scene's provider, else one added to the XR Origin.</summary>
         public TeleportationProvider teleportationProvider
         {
             get
@@ -313,7 +289,6 @@ namespace UnityEngine.XR.Interaction.Toolkit.Locomotion.Teleportation
                 }
                 return m_provider;
             }
-            set => m_provider = value;
         }
 
         internal virtual bool GenerateTeleportRequest(ref TeleportRequest request) => false;
@@ -322,7 +297,7 @@ namespace UnityEngine.XR.Interaction.Toolkit.Locomotion.Teleportation
         {
             TeleportationProvider provider = teleportationProvider;
             if (!provider) return false;
-            var request = new TeleportRequest { requestTime = Time.time, destinationRotation = Quaternion.identity };
+            var request = new TeleportRequest();
             return GenerateTeleportRequest(ref request) && provider.QueueTeleportRequest(request);
         }
 
@@ -334,7 +309,7 @@ namespace UnityEngine.XR.Interaction.Toolkit.Locomotion.Teleportation
 
         protected override void OnSelectExited(SelectExitEventArgs args)
         {
-            if (teleportTrigger == TeleportTrigger.OnSelectExited && !args.isCanceled) SendTeleportRequest(args.interactorObject);
+            if (teleportTrigger == TeleportTrigger.OnSelectExited) SendTeleportRequest(args.interactorObject);
             base.OnSelectExited(args);
         }
 
@@ -368,7 +343,6 @@ namespace UnityEngine.XR.Interaction.Toolkit.Locomotion.Teleportation
             Transform anchor = teleportAnchorTransform;
             if (!anchor) return false;
             request.destinationPosition = anchor.position;
-            request.destinationRotation = anchor.rotation;
             return true;
         }
     }
@@ -380,7 +354,6 @@ namespace Unity.XR.CoreUtils
     public partial class XROrigin : MonoBehaviour
     {
         Camera m_camera;
-        GameObject m_origin;
 
         public Camera Camera
         {
@@ -392,13 +365,7 @@ namespace Unity.XR.CoreUtils
             set => m_camera = value;
         }
 
-        public GameObject Origin
-        {
-            get => m_origin ? m_origin : gameObject;
-            set => m_origin = value;
-        }
-
-        public GameObject CameraFloorOffsetObject { get; set; }
+        public GameObject Origin => gameObject;
 
         /// <summary>Camera position in the Origin's space.</summary>
         public Vector3 CameraInOriginSpacePos => Camera ? Origin.transform.InverseTransformPoint(Camera.transform.position) : Vector3.zero;
@@ -435,6 +402,4 @@ namespace TMPro
     /// <summary>Text in the 3-D scene.</summary>
     public partial class TextMeshPro : TMP_Text { }
 
-    /// <summary>Text on a UI canvas.</summary>
-    public partial class TextMeshProUGUI : TMP_Text { }
 }

@@ -164,13 +164,7 @@ static Rec* R(void* p) { return static_cast<Rec*>(p); }
 API void* vgsTransformDataCreate() { return new Rec(); }
 API void vgsTransformDataDelete(void* t) { delete R(t); }
 API void vgsTransformDataListCreate(void* list, int32_t n);
-API void vgsTransformDataListDelete(void* list, int32_t n)
-{
-    Rec** l = static_cast<Rec**>(list);
-    for (int32_t i = 0; l && i < n; ++i) { delete l[i]; l[i] = nullptr; }
-}
 API void vgsTransformDataSetObjectName(void* t, const char* s) { if (t) R(t)->name = s ? s : ""; }
-API const char* vgsTransformDataGetObjectName(void* t) { return t ? R(t)->name.c_str() : ""; }
 API void vgsTransformDataSetObjectHash(void* t, uint32_t h) { if (t) R(t)->hash = h; }
 API uint32_t vgsTransformDataGetObjectHash(void* t) { return t ? R(t)->hash : 0; }
 API void vgsTransformDataSetId(void* t, int32_t id) { if (t) R(t)->id = id; }
@@ -181,19 +175,13 @@ API void vgsTransformDataSetParentId(void* t, int32_t id) { if (t) R(t)->parent 
 API int32_t vgsTransformDataGetParentId(void* t) { return t ? R(t)->parent : -1; }
 API void vgsTransformDataSetMatrixType(void* t, int32_t v) { if (t) R(t)->matrixType = v; }
 API void vgsTransformDataSetInteractionType(void* t, int32_t v) { if (t) R(t)->interaction = v; }
-API int32_t vgsTransformDataGetInteractionType(void* t) { return t ? R(t)->interaction : 0; }
 API void vgsTransformDataSetSynthesisMethod(void* t, int32_t v) { if (t) R(t)->synthesis = v; }
-API int32_t vgsTransformDataGetSynthesisMethod(void* t) { return t ? R(t)->synthesis : 0; }
 API void vgsTransformDataSetThrowVelocityScale(void* t, float v) { if (t) R(t)->throwVel = v; }
-API float vgsTransformDataGetThrowVelocityScale(void* t) { return t ? R(t)->throwVel : 0; }
 API void vgsTransformDataSetThrowAngularVelocityScale(void* t, float v) { if (t) R(t)->throwAng = v; }
-API float vgsTransformDataGetThrowAngularVelocityScale(void* t) { return t ? R(t)->throwAng : 0; }
 API void vgsTransformDataSetUserSpecifiedJointCenter(void* t, int32_t v) { if (t) R(t)->joint.userCenter = v ? 1 : 0; }
-API int32_t vgsTransformDataGetUserSpecifiedJointCenter(void* t) { return t ? R(t)->joint.userCenter : 0; }
 API void vgsTransformDataSetAffordance(void* t, int32_t v) { if (t) R(t)->joint.affordance = v; }
 API int32_t vgsTransformDataGetAffordance(void* t) { return t ? R(t)->joint.affordance : 0; }
 API void vgsTransformDataSetArticulationType(void* t, int32_t v) { if (t) R(t)->joint.type = v; }
-API int32_t vgsTransformDataGetArticulationType(void* t) { return t ? R(t)->joint.type : 0; }
 API void vgsTransformDataSetArticulationMotionType(void* t, int32_t v) { if (t) R(t)->joint.motion = v; }
 API int32_t vgsTransformDataGetArticulationMotionType(void* t) { return t ? R(t)->joint.motion : 0; }
 static void set3(float* d, float x, float y, float z) { d[0] = x; d[1] = y; d[2] = z; }
@@ -229,10 +217,7 @@ struct Obj
     Joint cur, orig;
     float throwVel = 2.0f, throwAng = 1.0f, weight = 1.0f, simWeight = 0, origSimWeight = 0;
     float push[3] = { 0, 0, 0 }, state1 = 0, state2 = 0, box[6] = { 0, 0, 0, 0, 0, 0 };
-    int32_t graspConstraint = 0;
-    float graspConstraintAxis[3] = { 0, 0, 0 };
-    std::vector<int32_t> graspTypes;
-    bool interactable = true, dual = false, origDual = false, physical = false, poseExternal = false;
+    bool dual = false, origDual = false, physical = false, poseExternal = false;
     bool dirty = false, hasTarget = false, hasExternalJoint = false;
     int32_t externalJointType = 0;
     float externalJoint[6] = { 0, 0, 0, 0, 0, 0 };
@@ -252,7 +237,6 @@ struct Avatar
     std::map<int32_t, float> weights;                                       // avatar-specific selection weights
     std::map<int32_t, int32_t> controlProfile;                              // sensor type -> pos|rot<<1|finger<<2|grasp<<3
     double strengthFilter[3] = { 0, 0, 0 }, positionFilter[3] = { 0, 0, 0 };
-    int32_t fingerControl = 0;
     bool replaying[3] = { false, false, false };
     size_t replayStep = 0;
 };
@@ -281,10 +265,8 @@ struct Engine
     int32_t interactionType = 0, synthesisMethod = 0, graspSelectionMethod = 0;
     float throwVel = 2.0f, throwAng = 1.0f, rotThreshold = 0, posThreshold = 0, posWeight = 1, rotWeight = 0;
     float pushAngle = 0, gestureDuration = 0, graspDelay = 0, releaseDelay = 0, translateSpeed = 120;
-    bool formingPushGesture = false, useGlobalVelocity = false;
+    bool formingPushGesture = false;
     std::map<std::pair<int32_t, int32_t>, std::vector<float>> limbOffsets;   // (side, finger)
-    float replayComparison[4] = { 0, 0, 0, 0 };
-    int32_t replayModeLag = 0;
     std::map<int32_t, float> interpolation;
     // recording and replay
     bool recording = false, replaySuccess = false;
@@ -455,7 +437,6 @@ API int32_t vgsInitialize(float unitInMeters)
     E.unit = unitInMeters;
     return SUCCESS;
 }
-API const char* vgsGetVersion(int32_t dirty) { return dirty ? "1.7.0-free (stand-in, modified)" : "1.7.0-free (stand-in)"; }
 API void vgsRelease() { E = Engine(); }
 API int32_t vgsSaveScene(const char* file)
 {
@@ -470,14 +451,6 @@ API int32_t vgsSaveScene(const char* file)
         f << "\n";
     }
     for (auto& kv : E.avatars) f << "avatar " << kv.first << " " << kv.second.bones.size() << "\n";
-    return SUCCESS;
-}
-API int32_t vgsCheckTransformData(void* transforms, uint32_t n)
-{
-    Rec** l = static_cast<Rec**>(transforms);
-    if (!l && n) return NULLPTR_ARGUMENT;
-    for (uint32_t i = 0; i < n; ++i)
-        if (!l[i]) return NULLPTR_ARGUMENT;
     return SUCCESS;
 }
 
@@ -557,14 +530,6 @@ API int32_t vgsRegisterObjects(void* transforms, uint32_t n)
     return SUCCESS;
 }
 API int32_t vgsRegisterObjectsOnline(void* transforms, uint32_t n) { return vgsRegisterObjects(transforms, n); }
-API int32_t vgsRegisterObjectMeshData(void* t, const float* v, uint32_t nv, const int32_t* tri, uint32_t ntri, uint32_t stride, int32_t, int32_t)
-{
-    if (!t) return NULLPTR_ARGUMENT;
-    R(t)->hash = vgsGetObjectHash(t, v, nv, tri, ntri, stride);
-    upsertObject(*R(t));
-    if (v) meshBox(v, nv, stride, E.objects[R(t)->id].box);
-    return SUCCESS;
-}
 static void releaseFromHands(int32_t objectID, bool report)
 {
     for (auto& kv : E.hands)
@@ -609,14 +574,6 @@ API int32_t vgsSetObjectPoseAndParent(void* t, int32_t skipLinked, int32_t onlyG
     if (o->poseExternal && isJointed(o->cur.type)) applyJointState(*o, o->state1, o->state2);
     return SUCCESS;
 }
-API int32_t vgsUpdateObjectLocalPoses()
-{
-    // Re-derives every object's world pose from its parent's current pose and its zero local pose
-    // moved by its joint state, for jointed objects whose parent moved.
-    for (auto& kv : E.objects)
-        if (isJointed(kv.second.cur.type)) applyJointState(kv.second, kv.second.state1, kv.second.state2);
-    return SUCCESS;
-}
 API int32_t vgsSetPhysicalObject(int32_t id, int32_t physical)
 {
     Obj* o = findObject(id);
@@ -630,18 +587,9 @@ API int32_t vgsUpdateLinkedObjects()
     // pose is recomputed from the wrist on every step.
     return SUCCESS;
 }
-API int32_t vgsIsObjectInteractable(int32_t id, int32_t recursive)
+API int32_t vgsIsObjectInteractable(int32_t id, int32_t)
 {
-    for (Obj* o = findObject(id); o; o = recursive ? findObject(o->parent) : nullptr)
-        if (!o->interactable) return 0;
     return findObject(id) ? 1 : 0;
-}
-API int32_t vgsSetObjectInteractable(int32_t id, int32_t interactable)
-{
-    Obj* o = findObject(id);
-    if (!o) return INVALID_OBJECT;
-    o->interactable = interactable != 0;
-    return SUCCESS;
 }
 API int32_t vgsCreateExternalJoint(int32_t id, int32_t isRoot, int32_t type, float cx, float cy, float cz, float ax, float ay, float az)
 {
@@ -701,24 +649,6 @@ API int32_t vgsGetObjectTransforms(void* pool, int32_t mode)
     }
     return (int32_t)moved.size();
 }
-API int32_t vgsGetPhysicalObjectTargetPosesCount()
-{
-    int32_t n = 0;
-    for (auto& kv : E.objects) n += kv.second.hasTarget ? 1 : 0;
-    return n;
-}
-API int32_t vgsGetPhysicalObjectTargetPoses(void* list)
-{
-    Rec** l = static_cast<Rec**>(list);
-    int32_t n = 0;
-    for (auto& kv : E.objects)
-        if (kv.second.hasTarget && l && l[n])
-        {
-            l[n]->id = kv.first;
-            std::memcpy(l[n++]->m, kv.second.target, sizeof(float) * 16);
-        }
-    return n;
-}
 API int32_t vgsGetPhysicalObjectTargetPose(int32_t id, void* out)
 {
     Obj* o = findObject(id);
@@ -740,31 +670,6 @@ API int32_t vgsGetJustReleasedObjectsCount() { return (int32_t)E.justReleased.si
 API int32_t vgsGetJustReleasedObjects(int32_t* out) { return takeList(E.justReleased, out); }
 API int32_t vgsGetJustIndirectlyReleasedObjectsCount() { return (int32_t)E.justIndirectlyReleased.size(); }
 API int32_t vgsGetJustIndirectlyReleasedObjects(int32_t* out) { return takeList(E.justIndirectlyReleased, out); }
-API int32_t vgsGetLinkedObjectsCount(int32_t avatarID, int32_t side)
-{
-    Hand* h = findHand(avatarID, side);
-    return (h && h->held != -1) ? 1 : 0;
-}
-API int32_t vgsGetLinkedObjects(int32_t avatarID, int32_t side, int32_t* out)
-{
-    Hand* h = findHand(avatarID, side);
-    if (!h || h->held == -1) return 0;
-    if (out) out[0] = h->held;
-    return 1;
-}
-API int32_t vgsGetLinkedObjectsOnObjectCount(int32_t id)
-{
-    int32_t n = 0;
-    for (auto& kv : E.objects) n += kv.second.parent == id ? 1 : 0;
-    return n;
-}
-API int32_t vgsGetLinkedObjectsOnObject(int32_t id, int32_t* out)
-{
-    int32_t n = 0;
-    for (auto& kv : E.objects)
-        if (kv.second.parent == id) { if (out) out[n] = kv.first; ++n; }
-    return n;
-}
 
 // ---------------------------------------------------------------------------------------------
 // D. Avatars and bones
@@ -981,7 +886,6 @@ API int32_t vgsGetTransforms(int32_t avatarID, void* transforms, uint32_t n)
     writeBones(*a, transforms, n);
     return SUCCESS;
 }
-API int32_t vgsGetSensorHandTransforms(int32_t avatarID, void* transforms, uint32_t n) { return vgsGetTransforms(avatarID, transforms, n); }
 
 // ---------------------------------------------------------------------------------------------
 // E. Sensors and hand input
@@ -1047,29 +951,6 @@ API int32_t vgsSetExternalAvatarPoses(int32_t avatarID, void* transforms, uint32
             for (int32_t c : childrenOf(*a, b->id)) todo.push_back(c);
         }
     }
-    return SUCCESS;
-}
-API int32_t vgsSetPhysicalHandTransforms(int32_t avatarID, void* transforms, uint32_t n) { return vgsSetExternalAvatarPoses(avatarID, transforms, n, 1); }
-API int32_t vgsSetExternalPosition(int32_t avatarID, int32_t side, float x, float y, float z)
-{
-    Avatar* a = findAvatar(avatarID);
-    if (!a) return UNKNOWN_AVATAR;
-    Bone* b = findBone(*a, wristOf(*a, side));
-    if (!b) return INVALID_LIMB;
-    b->m[12] = x; b->m[13] = y; b->m[14] = z;
-    return SUCCESS;
-}
-API int32_t vgsSetExternalRotation(int32_t avatarID, int32_t side, float x, float y, float z, float w)
-{
-    Avatar* a = findAvatar(avatarID);
-    if (!a) return UNKNOWN_AVATAR;
-    Bone* b = findBone(*a, wristOf(*a, side));
-    if (!b) return INVALID_LIMB;
-    float m[9] = { 1 - 2 * (y * y + z * z), 2 * (x * y + z * w), 2 * (x * z - y * w),
-                   2 * (x * y - z * w), 1 - 2 * (x * x + z * z), 2 * (y * z + x * w),
-                   2 * (x * z + y * w), 2 * (y * z - x * w), 1 - 2 * (x * x + y * y) };
-    for (int c = 0; c < 3; ++c)
-        for (int r = 0; r < 3; ++r) b->m[c * 4 + r] = m[c * 3 + r];
     return SUCCESS;
 }
 API int32_t vgsIsMissingSensorData(int32_t avatarID, int32_t side)
@@ -1156,16 +1037,6 @@ static int32_t storeFilter(int32_t avatarID, bool strength, double p, double r, 
     f[0] = p; f[1] = r; f[2] = q;
     return SUCCESS;
 }
-API int32_t vgsCreateStrengthFilter(int32_t avatarID, double p, double r, double q) { return storeFilter(avatarID, true, p, r, q); }
-API int32_t vgsCreatePositionFilter(int32_t avatarID, double p, double r, double q) { return storeFilter(avatarID, false, p, r, q); }
-API int32_t vgsSetUseGlobalVelocity(int32_t on) { E.useGlobalVelocity = on != 0; return SUCCESS; }
-API int32_t vgsSetFingerControlType(int32_t avatarID, int32_t type)
-{
-    Avatar* a = findAvatar(avatarID);
-    if (!a) return UNKNOWN_AVATAR;
-    a->fingerControl = type;
-    return SUCCESS;
-}
 API int32_t vgsSetLimbPositionOffset(int32_t side, int32_t finger, float x, float y, float z)
 {
     if (side != kLeft && side != kRight) return ARGUMENT_ERROR;
@@ -1214,7 +1085,7 @@ static int32_t nearestSelectable(int32_t avatarID, V3 wrist)
     for (int32_t id : E.inRange)
     {
         Obj* o = findObject(id);
-        if (!o || !o->interactable || selectionWeight(avatarID, *o) <= 0.0f) continue;
+        if (!o || selectionWeight(avatarID, *o) <= 0.0f) continue;
         float r = reach(*o, wrist);
         if (r < bestReach) { bestReach = r; best = id; }
     }
@@ -1390,14 +1261,6 @@ static int32_t putInHand(int32_t avatarID, int32_t side, int32_t objectID, bool 
 }
 API int32_t vgsJumpGraspObject(int32_t avatarID, int32_t side, int32_t objectID) { return putInHand(avatarID, side, objectID, true); }
 API int32_t vgsSwitchObject(int32_t avatarID, int32_t side, int32_t objectID) { return putInHand(avatarID, side, objectID, false); }
-API int32_t vgsSelectObject(int32_t avatarID, int32_t side, int32_t objectID)
-{
-    Hand* h = findHand(avatarID, side);
-    if (!h) return findAvatar(avatarID) ? ARGUMENT_ERROR : UNKNOWN_AVATAR;
-    if (!findObject(objectID)) return INVALID_OBJECT;
-    if (h->held == -1) h->selected = objectID;
-    return SUCCESS;
-}
 API int32_t vgsForceReleaseObject(int32_t avatarID, int32_t side)
 {
     Hand* h = findHand(avatarID, side);
@@ -1584,42 +1447,6 @@ API int32_t vgsGetObjectJointConfig(int32_t id, void* out)
     R(out)->id = id;
     R(out)->parent = o->parent;
     std::memcpy(R(out)->m, o->world, sizeof(o->world));
-    return SUCCESS;
-}
-API int32_t vgsSetObjectJointLimits(int32_t id, float a, float b)
-{
-    Obj* o = findObject(id);
-    if (!o) return INVALID_OBJECT;
-    o->cur.range[0] = a; o->cur.range[1] = b;
-    if (isJointed(o->cur.type)) applyJointState(*o, o->state1, o->state2);
-    return SUCCESS;
-}
-API int32_t vgsSetObjectScrewRate(int32_t id, float rate)
-{
-    Obj* o = findObject(id);
-    if (!o) return INVALID_OBJECT;
-    o->cur.screw = rate;
-    return SUCCESS;
-}
-API int32_t vgsSetObjectGraspConstraintType(int32_t id, int32_t type)
-{
-    Obj* o = findObject(id);
-    if (!o) return INVALID_OBJECT;
-    o->graspConstraint = type;
-    return SUCCESS;
-}
-API int32_t vgsSetObjectGraspConstraintAxis(int32_t id, float x, float y, float z)
-{
-    Obj* o = findObject(id);
-    if (!o) return INVALID_OBJECT;
-    set3(o->graspConstraintAxis, x, y, z);
-    return SUCCESS;
-}
-API int32_t vgsAddObjectGraspType(int32_t id, int32_t type)
-{
-    Obj* o = findObject(id);
-    if (!o) return INVALID_OBJECT;
-    if (std::find(o->graspTypes.begin(), o->graspTypes.end(), type) == o->graspTypes.end()) o->graspTypes.push_back(type);
     return SUCCESS;
 }
 API int32_t vgsSetObjectAffordance(int32_t id, int32_t bits)
@@ -1935,29 +1762,6 @@ API int32_t vgsGetReplayStartWristPose(int32_t avatarID, void* objectPose, void*
     }
     return SUCCESS;
 }
-API int32_t vgsReplaySensorData(const char* file, int32_t avatarID, void* objectPose)
-{
-    int32_t rc = vgsLoadRecordingFile(file);
-    return rc != SUCCESS ? rc : vgsStartReplay(avatarID, objectPose);
-}
-API int32_t vgsSetReplayComparisonParameters(float objPos, float objRot, float statePos, float stateAngle, int32_t modeLag)
-{
-    float p[4] = { objPos, objRot, statePos, stateAngle };
-    std::copy(p, p + 4, E.replayComparison);
-    E.replayModeLag = modeLag;
-    return SUCCESS;
-}
-API int32_t vgsGetReplayInteractionIDsOnObjectCount(int32_t avatarID, int32_t side, int32_t objectID)
-{
-    (void)side;
-    return (findAvatar(avatarID) && findObject(objectID) && !E.playback.empty()) ? 1 : 0;
-}
-API int32_t vgsGetReplayInteractionIDsOnObject(int32_t avatarID, int32_t side, int32_t objectID, int32_t* ids)
-{
-    int32_t n = vgsGetReplayInteractionIDsOnObjectCount(avatarID, side, objectID);
-    if (n && ids) ids[0] = 0; // the one interaction of a recording
-    return n;
-}
 
 // ---------------------------------------------------------------------------------------------
 // J. Grasp DB. Format (text):
@@ -1997,25 +1801,7 @@ API int32_t vgsInjectGraspDBFromBuffer(const uint8_t* buffer, uint32_t length, i
     if (!parseGraspDB(std::string((const char*)buffer, length), overwrite != 0) && overwrite) E.grasps.clear();
     return SUCCESS;
 }
-API int32_t vgsInjectGraspDBFromFile(const char* file, int32_t overwrite)
-{
-    if (!file) return ARGUMENT_ERROR;
-    std::ifstream f(file, std::ios::binary);
-    std::stringstream text;
-    text << f.rdbuf();
-    std::string s = text.str();
-    if (!f || s.empty()) return ARGUMENT_ERROR;
-    return vgsInjectGraspDBFromBuffer((const uint8_t*)s.data(), (uint32_t)s.size(), overwrite);
-}
-API int32_t vgsInjectGraspDBFromWithinFile(const char* file, int32_t overwrite, int32_t offset, int32_t length)
-{
-    if (!file || offset < 0 || length <= 0) return ARGUMENT_ERROR;
-    std::ifstream f(file, std::ios::binary);
-    std::vector<char> bytes((size_t)length);
-    if (!f.seekg(offset) || !f.read(bytes.data(), length)) return ARGUMENT_ERROR;
-    return vgsInjectGraspDBFromBuffer((const uint8_t*)bytes.data(), (uint32_t)length, overwrite);
-}
-static int32_t writeGrasps(const char* file, bool labelsOnly)
+static int32_t writeGrasps(const char* file)
 {
     if (!file) return ARGUMENT_ERROR;
     std::ofstream f(file, std::ios::binary);
@@ -2028,29 +1814,13 @@ static int32_t writeGrasps(const char* file, bool labelsOnly)
     f << "ELLEREL-GRASPDB 1\n";
     for (const Grasp& g : E.grasps)
     {
-        if (labelsOnly && g.label == kLabelSucceeded && !g.primary) continue;
         f << "grasp " << g.hash << " " << g.side << " " << g.id << " " << g.label << " " << (g.primary ? 1 : 0);
         for (float v : g.rel) f << " " << v;
         f << "\n";
     }
     return SUCCESS;
 }
-API int32_t vgsSaveGraspDB(const char* file) { return writeGrasps(file, false); }
-API int32_t vgsSaveGraspsExternal(const char* file) { return writeGrasps(file, false); }
-API int32_t vgsSaveLabels(const char* file) { return writeGrasps(file, true); }
-API int32_t vgsLoadLabels(const char* file)
-{
-    // Labels saved by vgsSaveLabels are applied to the grasps with the same id.
-    std::vector<Grasp> kept = E.grasps;
-    int32_t rc = vgsInjectGraspDBFromFile(file, 1);
-    if (rc != SUCCESS) { E.grasps = kept; return rc; }
-    std::vector<Grasp> labels = E.grasps;
-    E.grasps = kept;
-    for (const Grasp& l : labels)
-        for (Grasp& g : E.grasps)
-            if (g.id == l.id) { g.label = l.label; g.primary = l.primary; }
-    return SUCCESS;
-}
+API int32_t vgsSaveGraspDB(const char* file) { return writeGrasps(file); }
 static int countGrasps(uint32_t hash, int32_t side, bool primaryOnly)
 {
     int n = 0;
@@ -2132,15 +1902,6 @@ static int32_t nearestGrasp(void* objectPose, int32_t avatarID, int32_t side, V3
     }
     if (!best) return INVALID_TARGET;
     return answerGrasp(objectPose, avatarID, side, *best, handPose, nullptr, mode);
-}
-API int32_t vgsGetGraspByPose(void* objectPose, int32_t avatarID, int32_t side, void* handPose, int32_t mode)
-{
-    if (!handPose) return NULLPTR_ARGUMENT;
-    return nearestGrasp(objectPose, avatarID, side, pos(toPose(R(handPose)->m)), handPose, mode);
-}
-API int32_t vgsGetGraspByPoint(void* objectPose, int32_t avatarID, int32_t side, void* handPose, float x, float y, float z, int32_t mode)
-{
-    return nearestGrasp(objectPose, avatarID, side, { x, y, z }, handPose, mode);
 }
 // The object a hand works on: the held one, else the selected one.
 static Obj* handObject(Hand* h) { return h ? findObject(h->held != -1 ? h->held : h->selected) : nullptr; }
