@@ -15,8 +15,16 @@ namespace Host
 
         static readonly string[] Fingers = { "Thumb", "Index", "Middle", "Ring", "Pinky" };
 
+        /// <summary>
+        /// The session the layer's events are printed to; the events are static, so the host
+        /// listens once.
+        /// </summary>
+        static Session current;
+
         public static void Build(Session s)
         {
+            if (current == null) Listen();
+            current = s;
             // Serialized fields are never null in a scene file: each avatar has both sensor setups.
             var main = s.Add("ElleRel", new Vector3(10f, 0f, 0f)).AddComponent<MyElleRel>();
             main.m_avatars.Add(new VG_Avatar
@@ -47,6 +55,23 @@ namespace Host
             hinge.m_type = VG_JointType.REVOLUTE;
             hinge.m_max = 90f;
             hinge.enabled = false;
+        }
+
+        /// <summary>
+        /// Prints the layer's events as the room's are printed: "Event: VG_Controller.&lt;event&gt; ...".
+        /// </summary>
+        static void Listen()
+        {
+            void Print(string text) => current.Output.WriteLine("Event: VG_Controller." + text);
+            string Hand(VG_HandStatus h) => (h.m_selectedObject ? h.m_selectedObject.name : "nothing") + " by " + h.m_avatarID + " " + h.m_side;
+            VG_Controller.OnInitialize.AddListener(() => Print("OnInitialize"));
+            VG_Controller.OnObjectGrasped.AddListener(h => Print("OnObjectGrasped " + Hand(h)));
+            VG_Controller.OnObjectReleased.AddListener(h => Print("OnObjectReleased " + Hand(h)));
+            VG_Controller.OnObjectFullyReleased.AddListener(h => Print("OnObjectFullyReleased " + Hand(h)));
+            VG_Controller.OnObjectJointChanged.AddListener(a => Print("OnObjectJointChanged " + a.name + " " + a.m_type));
+            VG_Controller.OnObjectSelectionWeightChanged.AddListener((t, w) => Print("OnObjectSelectionWeightChanged " + t.name + " " + w));
+            VG_Controller.OnAvatarSpecificObjectSelectionWeightChanged.AddListener((t, id, w) =>
+                Print("OnAvatarSpecificObjectSelectionWeightChanged " + t.name + " " + id + " " + w));
         }
 
         /// <summary>

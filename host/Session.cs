@@ -331,14 +331,15 @@ namespace Host
                 case double d: return d.ToString("0.###", Inv);
                 case Vector3 p: return "(" + Format(p.x) + ", " + Format(p.y) + ", " + Format(p.z) + ")";
                 case Quaternion q: return "(" + Format(q.x) + ", " + Format(q.y) + ", " + Format(q.z) + ", " + Format(q.w) + ")";
-                case UnityEngine.Object o: return o ? o.name : "null";
+                case UnityEngine.Object o when !o || o.name.Length > 0: return o ? o.name : "null";
                 case IFormattable x when v.GetType().IsPrimitive || v is Enum: return x.ToString(null, Inv);
                 case IEnumerable e: return "[" + string.Join(", ", e.Cast<object>().Select(x => Format(x, quote))) + "]";
-                // A plain class of the program (e.g. a hand's status) shows its public values.
+                // A plain class of the program (e.g. a hand's status) or a nameless asset of it shows its
+                // public values, an array by its length.
                 case object o when o.GetType().IsClass && o.GetType().Assembly == typeof(TaskManager).Assembly:
                     return "{" + string.Join(", ", o.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance)
-                        .Where(f => Shown(f.FieldType) || typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType))
-                        .Select(f => f.Name + "=" + Format(f.GetValue(o), true))) + "}";
+                        .Where(f => Shown(f.FieldType) || f.FieldType.IsArray || typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType))
+                        .Select(f => f.Name + "=" + (f.GetValue(o) is Array a ? a.Length + " items" : Format(f.GetValue(o), true)))) + "}";
             }
             var member = ValueMember(v.GetType());
             if (member is PropertyInfo pi) return Format(pi.GetValue(v));
@@ -403,7 +404,7 @@ namespace Host
                     if (!t.IsInstanceOfType(value)) return false;
                 }
                 // A serializable settings class (a sensor setup, affordances): field=value;field=value.
-                else if (t.IsClass && t.IsSerializable && text.Contains('='))
+                else if (t.IsClass && t.IsDefined(typeof(SerializableAttribute), false) && text.Contains('='))
                 {
                     value = Activator.CreateInstance(t);
                     foreach (var pair in text.Split(';'))

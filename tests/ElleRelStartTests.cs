@@ -224,4 +224,19 @@ public class ElleRelStartTests : IDisposable
         Run("hand right 10 1 0 grab 0", "wait 0.1", "hand right 10 1 0 grab 1", "wait 0.1");
         Assert.True(Hand(VG_HandSide.RIGHT).IsHolding());
     }
+
+    [Fact]
+    public void FullRelease_GoesToTheHandThatHeldTheObject()
+    {
+        // The left hand only has the Cube selected; the right hand holds and lets go of it.
+        Start();
+        var sides = new List<VG_HandSide>();
+        UnityAction<VG_HandStatus> a = h => sides.Add(h.m_side);
+        VG_Controller.OnObjectFullyReleased.AddListener(a);
+        unsubscribe.Add(() => VG_Controller.OnObjectFullyReleased.RemoveListener(a));
+        Run("hand left 10 1 0 grab 0.2", "hand right 10 1 0 grab 1", "wait 0.1");
+        Assert.Equal(T("Cube"), Hand(VG_HandSide.LEFT).m_selectedObject);
+        Run("hand right 10 1 0 grab 0", "wait 0.1");
+        Assert.Equal(new[] { VG_HandSide.RIGHT }, sides);
+    }
 }

@@ -159,6 +159,8 @@ public class RoomGameTests
         var o = Run("set Carpet.smoothDash false", "deselect Carpet", "step 3", "show Fade", "show XROrigin", "wait 0.5", "show XROrigin");
         Assert.True(Alphas(o)[0] > 0f);
         Assert.Equal(new[] { "(0, 0, 0)", "(0, 0, 8)" }, Regex.Matches(o, "XROrigin: active, position (.*)").Select(m => m.Groups[1].Value.Trim()));
+        // The base release handler ran, so the carpet's release also started the timer.
+        Assert.Contains("Sound: music (Timer)", o);
     }
 
     [Fact]

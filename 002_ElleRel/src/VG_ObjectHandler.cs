@@ -333,7 +333,7 @@ namespace ElleRel
                 {
                     foreach (VG_HandStatus hand in VG_Controller.GetHands())
                     {
-                        if (hand.m_selectedObject == m_objects[obj].m_transform)
+                        if (hand.m_selectedObject == m_objects[obj].m_transform && hand.IsHolding())
                         {
                             hand.m_velocityTracker.AddObjectVelocity(hand.m_selectedObject);
                             VG_Controller.OnObjectFullyReleased.Invoke(hand);
