@@ -56,7 +56,7 @@ namespace Host
         public Session(TextWriter output)
         {
             Output = output;
-            EngineHost.Reset();
+            EngineHost.Reset(SceneName);
             EngineHost.Output = text => Output.WriteLine(text);
             // A load of the room scene (e.g. by the scene fader) builds it again; other scenes are empty.
             EngineHost.SceneBuilder = scene =>

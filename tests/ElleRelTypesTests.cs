@@ -15,7 +15,7 @@ namespace Tests
     {
         public ElleRelTypesTests()
         {
-            EngineHost.Reset();
+            EngineHost.Reset("Test");
             EngineHost.Output = _ => { };
         }
 

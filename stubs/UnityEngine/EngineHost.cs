@@ -117,8 +117,8 @@ namespace UnityEngine
 
         internal static void Print(string line) => Output?.Invoke(line);
 
-        /// <summary>Destroys every object as a scene unload would, clears coroutines and invokes, and resets Time and the scene.</summary>
-        public static void Reset()
+        /// <summary>Destroys every object as a scene unload would, clears coroutines and invokes, and resets Time; the active scene is then the one named.</summary>
+        public static void Reset(string sceneName)
         {
             s_loading = 0;
             UnloadAll();
@@ -131,7 +131,7 @@ namespace UnityEngine
             Time.s_frameCount = 0;
             Time.s_inFixedStep = false;
             Time.fixedDeltaTime = 0.02f;
-            SceneManagement.SceneManager.ResetScenes();
+            SceneManagement.SceneManager.ResetScenes(sceneName);
             SceneBuilder = null;
             ResetPackages();
         }

@@ -15,16 +15,15 @@ namespace UnityEngine.SceneManagement
         static Scene s_active;
         static string s_pending;
         static AsyncOperation s_pendingOp;
-        internal static void ResetScenes()
+        internal static void ResetScenes(string sceneName)
         {
-            s_active = new Scene("Room");
+            s_active = new Scene(sceneName);
             s_pending = null;
             s_pendingOp = null;
         }
 
         public static Scene GetActiveScene()
         {
-            if (s_active.name == null) ResetScenes();
             return s_active;
         }
 
