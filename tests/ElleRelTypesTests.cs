@@ -201,6 +201,22 @@ namespace Tests
         }
 
         [Fact]
+        public void XRHandControllerKeepsTheFingersOfAScaledRigAtTheirOffset()
+        {
+            Host.Session session = new Host.Session(new System.IO.StringWriter());
+            session.Find("Rig").transform.localScale = new Vector3(2f, 2f, 2f);
+            Transform finger = session.Find("Index2_R").transform;
+            Vector3 offset = finger.position - session.Find("Wrist_R").transform.position;
+            VG_XRHandController controller = new VG_XRHandController(session.Find("Rig").GetComponent<SkinnedMeshRenderer>().GetInstanceID(), VG_HandSide.RIGHT, null);
+            EngineHost.SetHandDevice(false, new Vector3(10.3f, 1.1f, 0.2f), Quaternion.identity, 0f);
+
+            Assert.True(controller.Compute());
+            int id = 0;
+            while (!controller.m_mapping.GetTransform(id, out Transform t) || t != finger) ++id;
+            AssertNear(new Vector3(10.3f, 1.1f, 0.2f) + offset, controller.m_poses[id].ToPosition());
+        }
+
+        [Fact]
         public void ArticulationTakesOverAJointConfigAndRecognizesIt()
         {
             VG_Articulation articulation = new GameObject("Lid").AddComponent<VG_Articulation>();

@@ -117,7 +117,6 @@ namespace ElleRel
     [Flags]
     public enum VG_SensorControlFlags
     {
-        NONE = 0,
         POSITION = 1,
         ROTATION = 2,
         FINGER = 4,

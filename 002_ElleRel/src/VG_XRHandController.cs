@@ -41,7 +41,8 @@ namespace ElleRel
     public class VG_XRHandController : VG_ExternalController
     {
         /// <summary>
-        /// Each bone's rest pose in the wrist's frame, taken when the mapping is resolved.
+        /// Each bone's rest pose in the wrist's unscaled frame (the frame Compute puts at the device
+        /// pose), taken when the mapping is resolved.
         /// </summary>
         private Dictionary<int, Matrix4x4> m_restPoses = new Dictionary<int, Matrix4x4>();
         private float m_grabStrength;
@@ -59,7 +60,7 @@ namespace ElleRel
             {
                 if (m_mapping.GetTransform(id, out Transform bone))
                 {
-                    m_restPoses[id] = wrist.worldToLocalMatrix * bone.localToWorldMatrix;
+                    m_restPoses[id] = Matrix4x4.TRS(wrist.position, wrist.rotation, Vector3.one).inverse * bone.localToWorldMatrix;
                 }
             }
         }

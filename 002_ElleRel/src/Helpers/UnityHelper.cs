@@ -326,11 +326,10 @@ namespace ElleRel.Helpers
         #region External controllers
 
         /// <summary>
-        /// Creates the VG_ExternalController subclass named className (short or full name,
-        /// searched in every loaded assembly; a class in namespace ElleRel wins over equally named
-        /// ones elsewhere). Its constructor gets (avatarID, side, origin), (avatarID, side) or
-        /// nothing, whichever it declares, so it can set up its mapping and call Initialize();
-        /// afterwards avatar and side are set, and the origin when one is given.
+        /// Creates the VG_ExternalController subclass with the short class name className
+        /// (searched in every loaded assembly). Its constructor (int avatarID, VG_HandSide side,
+        /// Transform origin) sets up its mapping and calls Initialize(); afterwards avatar and
+        /// side are set, and the origin when one is given.
         /// False, with an error logged, if no such class exists or its constructor fails.
         /// </summary>
         public static bool CreateExternalController(string className, int avatarID, VG_HandSide side, Transform origin, out VG_ExternalController controller)
@@ -350,23 +349,12 @@ namespace ElleRel.Helpers
             try
             {
                 ConstructorInfo ctor = type.GetConstructor(new[] { typeof(int), typeof(VG_HandSide), typeof(Transform) });
-                if (ctor != null)
+                if (ctor == null)
                 {
-                    controller = (VG_ExternalController)ctor.Invoke(new object[] { avatarID, side, origin });
-                }
-                else if ((ctor = type.GetConstructor(new[] { typeof(int), typeof(VG_HandSide) })) != null)
-                {
-                    controller = (VG_ExternalController)ctor.Invoke(new object[] { avatarID, side });
-                }
-                else if (type.GetConstructor(Type.EmptyTypes) != null)
-                {
-                    controller = (VG_ExternalController)Activator.CreateInstance(type);
-                }
-                else
-                {
-                    VG_Debug.LogError("External controller class " + name + " has no constructor (int avatarID, VG_HandSide side[, Transform origin]).");
+                    VG_Debug.LogError("External controller class " + name + " has no constructor (int avatarID, VG_HandSide side, Transform origin).");
                     return false;
                 }
+                controller = (VG_ExternalController)ctor.Invoke(new object[] { avatarID, side, origin });
             }
             catch (TargetInvocationException e)
             {
@@ -385,7 +373,6 @@ namespace ElleRel.Helpers
 
         private static Type FindControllerType(string name)
         {
-            Type found = null;
             foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
             {
                 Type[] types;
@@ -399,21 +386,13 @@ namespace ElleRel.Helpers
                 }
                 foreach (Type t in types)
                 {
-                    if (t.IsAbstract || !typeof(VG_ExternalController).IsAssignableFrom(t))
-                    {
-                        continue;
-                    }
-                    if (t.FullName == name)
+                    if (t.Name == name && !t.IsAbstract && typeof(VG_ExternalController).IsAssignableFrom(t))
                     {
                         return t;
                     }
-                    if (t.Name == name && (found == null || (found.Namespace != "ElleRel" && t.Namespace == "ElleRel")))
-                    {
-                        found = t;
-                    }
                 }
             }
-            return found;
+            return null;
         }
 
         #endregion
