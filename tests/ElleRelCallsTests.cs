@@ -115,7 +115,7 @@ public class ElleRelCallsTests : IDisposable
     {
         Run("hand right 10.5 1 0 grab 1", "wait 0.1");
         Run(whileHeld);
-        for (int i = 1; i <= 15; i++) Run($"hand right {10.5f + i * 0.02f} 1 0 grab 1", "step");
+        for (int i = 1; i <= 15; i++) Run(FormattableString.Invariant($"hand right {10.5f + i * 0.02f} 1 0 grab 1"), "step");
         Run("hand right 10.8 1 0 grab 0", "wait 0.1");
         var ball = T("Ball").GetComponent<Rigidbody>();
         var v = ball.linearVelocity;

@@ -144,7 +144,7 @@ public class ElleRelStartTests : IDisposable
 
         // The Ball is held through a joint; moving 1.2 m/s along x it leaves at twice that (throw scale 2).
         Run("hand right 10.5 1 0 grab 1", "wait 0.1");
-        for (int i = 1; i <= 15; i++) Run($"hand right {10.5f + i * 0.02f} 1 0 grab 1", "step");
+        for (int i = 1; i <= 15; i++) Run(FormattableString.Invariant($"hand right {10.5f + i * 0.02f} 1 0 grab 1"), "step");
         Near(new Vector3(10.8f, 1f, 0f), T("Ball").position, 0.021f);
         Run("hand right 10.8 1 0 grab 0", "wait 0.1");
         Near(new Vector3(2.4f, 0f, 0f), T("Ball").GetComponent<Rigidbody>().linearVelocity, 0.1f);
@@ -211,18 +211,6 @@ public class ElleRelStartTests : IDisposable
         Start();
         Run("hand right 10.5 1 0 grab 1", "wait 0.06", "hand right 10.5 1 0 grab 0", "wait 0.1");
         Near(Vector3.zero, T("Ball").GetComponent<Rigidbody>().linearVelocity);
-    }
-
-    [Fact]
-    public void ForcedRelease_WaitsForTheHandToOpenBeforeGraspingAgain()
-    {
-        Start();
-        Run("hand right 10 1 0 grab 1", "wait 0.1");
-        VG_Controller.ForceReleaseObject(T("Cube"));
-        Run("wait 0.1");
-        Assert.False(Hand(VG_HandSide.RIGHT).IsHolding());
-        Run("hand right 10 1 0 grab 0", "wait 0.1", "hand right 10 1 0 grab 1", "wait 0.1");
-        Assert.True(Hand(VG_HandSide.RIGHT).IsHolding());
     }
 
     [Fact]

@@ -58,8 +58,7 @@ namespace ElleRel
             }
 
             m_times[m_counter] = Time.time;
-            // The first Update after Start measures from the pose stored by the previous run, or
-            // from zero, so its sample can be a spike.
+            // The first Update after Start measures from the pose that Start stored.
             m_velocities[m_counter] = (obj.position- m_position) / Time.deltaTime;
 
             // dq is the world-space rotation from last frame to this one; DeltaAngle maps each
