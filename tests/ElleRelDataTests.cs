@@ -78,6 +78,13 @@ public class ElleRelDataTests : IDisposable
     }
 
     [Fact]
+    public void GetGrasp_PastTheLastGrasp_AnswersTheEnginesRefusal()
+    {
+        Run("hand right 10 1 0 grab 1", "wait 0.1", $"call VG_Controller.EditGrasp {avatar} RIGHT ADD_CURRENT");
+        Assert.StartsWith("INVALID_TARGET,", Results($"call VG_Controller.GetGrasp Cube {avatar} RIGHT 7")[0]);
+    }
+
+    [Fact]
     public void Recording_SavedCollectedAndLoaded_IsReplayedStepByStepOnTheReplayAvatar()
     {
         Run("hand right 10 0.9 0", "wait 0.05");

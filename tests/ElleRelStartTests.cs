@@ -202,6 +202,14 @@ public class ElleRelStartTests : IDisposable
         Assert.DoesNotContain("Haptics: left", log.ToString());
     }
 
+    [Fact]
+    public void Haptics_OnePulsePerEventAfterTheLayerRestarts()
+    {
+        Start();
+        string grasp = Run("call SceneFader.LoadSceneWithFade Room", "wait 1", "hand right 10 1 0 grab 1", "wait 0.1");
+        Assert.Single(grasp.Split('\n'), l => l.StartsWith("Haptics: right"));
+    }
+
     // ---- rules the jobs rest on ----
 
     [Fact]

@@ -2751,7 +2751,7 @@ namespace ElleRel
             {
                 m_avatars[avatarID].Update();
             }
-            return VG_ReturnCode.SUCCESS;
+            return result;
         }
 
         /// <summary>

@@ -111,7 +111,10 @@ namespace ElleRel
             
             // The haptic listeners are attached only after the library reported itself enabled.
             // This way grasp, release and collision events drive controller vibration for the rest
-            // of the session. Each call to Initialize adds these listeners again.
+            // of the session. Those an earlier Initialize added are removed first: one pulse per event.
+            OnObjectCollided.RemoveListener(TriggerHaptics);
+            OnObjectReleased.RemoveListener(TriggerHaptics);
+            OnObjectGrasped.RemoveListener(TriggerHaptics);
             OnObjectCollided.AddListener(TriggerHaptics);
             OnObjectReleased.AddListener(TriggerHaptics);
             OnObjectGrasped.AddListener(TriggerHaptics);

@@ -1123,10 +1123,13 @@ static void take(Hand& h, int32_t side, Obj& o, const Pose& wrist, bool jump)
 static void releaseHand(Hand& h)
 {
     if (h.held == -1) return;
-    E.justReleased.push_back(h.held);
     if (h.upstream != -1) E.justIndirectlyReleased.push_back(h.upstream);
-    if (Obj* o = findObject(h.held))
-        if (!heldElsewhere(h.held, &h)) o->hasTarget = false;
+    // The object is fully released when its last hand lets go.
+    if (!heldElsewhere(h.held, &h))
+    {
+        E.justReleased.push_back(h.held);
+        if (Obj* o = findObject(h.held)) o->hasTarget = false;
+    }
     h.held = -1;
     h.upstream = -1;
 }
@@ -1796,9 +1799,9 @@ static bool parseGraspDB(const std::string& text, bool overwrite)
 API int32_t vgsInjectGraspDBFromBuffer(const uint8_t* buffer, uint32_t length, int32_t overwrite)
 {
     if (!buffer || length == 0) return ARGUMENT_ERROR;
-    // A DB in this stand-in's format is read; other content is kept as it is.
+    // Only a DB in this stand-in's format is read; other bytes are refused and the grasps stay.
+    if (!parseGraspDB(std::string((const char*)buffer, length), overwrite != 0)) return ARGUMENT_ERROR;
     E.injectedDB.assign(buffer, buffer + length);
-    if (!parseGraspDB(std::string((const char*)buffer, length), overwrite != 0) && overwrite) E.grasps.clear();
     return SUCCESS;
 }
 static int32_t writeGrasps(const char* file)
@@ -2036,14 +2039,17 @@ API int32_t vgsSetSynthesisMethodForObject(int32_t id, int32_t method)
     return SUCCESS;
 }
 API int32_t vgsGetInteractionTypeForObject(int32_t id) { Obj* o = findObject(id); return o ? o->interaction : E.interactionType; }
+// A negative throw velocity scale is changed to zero.
 API int32_t vgsSetThrowVelocityScale(float s)
 {
+    s = std::max(s, 0.0f);
     E.throwVel = s;
     for (auto& kv : E.objects) kv.second.throwVel = s;
     return SUCCESS;
 }
 API int32_t vgsSetThrowAngularVelocityScale(float s)
 {
+    s = std::max(s, 0.0f);
     E.throwAng = s;
     for (auto& kv : E.objects) kv.second.throwAng = s;
     return SUCCESS;
@@ -2052,14 +2058,14 @@ API int32_t vgsSetThrowVelocityScaleForObject(int32_t id, float s)
 {
     Obj* o = findObject(id);
     if (!o) return INVALID_OBJECT;
-    o->throwVel = s;
+    o->throwVel = std::max(s, 0.0f);
     return SUCCESS;
 }
 API int32_t vgsSetThrowAngularVelocityScaleForObject(int32_t id, float s)
 {
     Obj* o = findObject(id);
     if (!o) return INVALID_OBJECT;
-    o->throwAng = s;
+    o->throwAng = std::max(s, 0.0f);
     return SUCCESS;
 }
 API float vgsGetThrowVelocityScaleForObject(int32_t id) { Obj* o = findObject(id); return o ? o->throwVel : E.throwVel; }
