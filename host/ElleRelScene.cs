@@ -135,7 +135,6 @@ namespace Host
             var skin = rig.AddComponent<SkinnedMeshRenderer>();
             skin.sharedMesh = mesh;
             skin.bones = bones.ToArray();
-            skin.rootBone = rig.transform;
             return skin;
         }
     }

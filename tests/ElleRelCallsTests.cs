@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using ElleRel;
 using Host;
 using UnityEngine;
@@ -47,6 +48,10 @@ public class ElleRelCallsTests : IDisposable
         e.AddListener(a);
         undo.Add(() => e.RemoveListener(a));
     }
+
+    /// <summary>What the host printed for the layer's event, in order.</summary>
+    string[] Events(string name) =>
+        log.ToString().Split('\n').Where(l => l.StartsWith($"Event: VG_Controller.{name} ")).Select(l => l.Substring(l.IndexOf(' ', 7) + 1).Trim()).ToArray();
 
     Transform T(string name) => s.Find(name).transform;
 
@@ -152,14 +157,6 @@ public class ElleRelCallsTests : IDisposable
     [Fact]
     public void SelectionWeights_DecideWhatTheHandGrasps()
     {
-        var weights = new List<(Transform, float)>();
-        var avatarWeights = new List<(Transform, int, float)>();
-        UnityAction<Transform, float> onWeight = (t, w) => weights.Add((t, w));
-        UnityAction<Transform, int, float> onAvatarWeight = (t, a, w) => avatarWeights.Add((t, a, w));
-        VG_Controller.OnObjectSelectionWeightChanged.AddListener(onWeight);
-        VG_Controller.OnAvatarSpecificObjectSelectionWeightChanged.AddListener(onAvatarWeight);
-        undo.Add(() => { VG_Controller.OnObjectSelectionWeightChanged.RemoveListener(onWeight); VG_Controller.OnAvatarSpecificObjectSelectionWeightChanged.RemoveListener(onAvatarWeight); });
-
         Assert.Equal("SUCCESS", Call("SetObjectSelectionWeight Cube 0"));
         Run("hand right 10 1 0 grab 1", "wait 0.1");
         Assert.Null(VG_Controller.GetHand(avatar, VG_HandSide.RIGHT).m_selectedObject);
@@ -167,12 +164,12 @@ public class ElleRelCallsTests : IDisposable
         Assert.True(Holding());
         Assert.Contains("Warning: Selection weight should be non-negative", Run("SetObjectSelectionWeight Drawer -2"));
         Assert.Equal("SUCCESS, weight = 0", Call("GetObjectSelectionWeight Drawer"));
-        Assert.Equal(new[] { (T("Cube"), 0f), (T("Cube"), 1f), (T("Drawer"), -2f) }, weights);
+        Assert.Equal(new[] { "Cube 0", "Cube 1", "Drawer -2" }, Events("OnObjectSelectionWeightChanged"));
 
         Assert.Equal("SUCCESS", Call("SetAvatarSpecificObjectSelectionWeight {0} Ball 3"));
         Assert.Equal("SUCCESS, weight = 3", Call("GetAvatarSpecificObjectSelectionWeight {0} Ball"));
         Assert.Equal("SUCCESS", Call("ClearAvatarSpecificObjectSelectionWeights {0}"));
-        Assert.Equal(new[] { (T("Ball"), avatar, 3f), (T("Ball"), avatar, 1f) }, avatarWeights);
+        Assert.Equal(new[] { $"Ball {avatar} 3", $"Ball {avatar} 1" }, Events("OnAvatarSpecificObjectSelectionWeightChanged"));
         Assert.Equal("[Cube, Ball, Drawer]", Call("GetSelectableObjects"));
         Assert.Equal("[Cube, Ball, Drawer]", Call("GetSelectableObjectsFromScene"));
     }

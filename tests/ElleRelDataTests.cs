@@ -18,7 +18,7 @@ public class ElleRelDataTests : IDisposable
     readonly StringWriter log = new StringWriter();
     readonly string dir = Path.Combine(Path.GetTempPath(), "ellerel-data-" + Guid.NewGuid().ToString("N"));
     Session s;
-    UnityAction onPost = () => { };
+    bool disposed;
 
     public ElleRelDataTests()
     {
@@ -31,7 +31,7 @@ public class ElleRelDataTests : IDisposable
 
     public void Dispose()
     {
-        VG_Controller.OnPostUpdate.RemoveListener(onPost);
+        disposed = true;
         VG_Debug.DisableLog();
         Directory.Delete(dir, true);
     }
@@ -90,8 +90,7 @@ public class ElleRelDataTests : IDisposable
         Run("hand right 10 0.9 0", "wait 0.05");
         var seen = new List<Vector3>();
         Transform watched = T("Wrist_R");
-        onPost = () => { if (watched == T("Wrist_R") || VG_Controller.IsReplaying(replay)) seen.Add(watched.position); };
-        VG_Controller.OnPostUpdate.AddListener(onPost);
+        VG_Controller.OnPostUpdate.AddListener(() => { if (!disposed && (watched == T("Wrist_R") || VG_Controller.IsReplaying(replay))) seen.Add(watched.position); });
         string file = Path.Combine(dir, "new", "take.rec");
         Assert.Equal(new[] { "SUCCESS", "SUCCESS", "SUCCESS" }, Results("call VG_Controller.StartRecording",
             "hand right 10 1 0", "wait 0.05", "hand right 10 1.1 0", "wait 0.05", "hand right 10 1.2 0", "wait 0.05",

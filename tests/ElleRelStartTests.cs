@@ -64,17 +64,15 @@ public class ElleRelStartTests : IDisposable
     [Fact]
     public void Start_InitializesRegistersAndStepsWhileTheMainScriptIsEnabled()
     {
-        int inits = 0, pre = 0, post = 0;
-        UnityAction init = () => inits++, onPre = () => pre++, onPost = () => post++;
-        VG_Controller.OnInitialize.AddListener(init);
-        VG_Controller.OnPreUpdate.AddListener(onPre);
-        VG_Controller.OnPostUpdate.AddListener(onPost);
-        unsubscribe.Add(() => { VG_Controller.OnInitialize.RemoveListener(init); VG_Controller.OnPreUpdate.RemoveListener(onPre); VG_Controller.OnPostUpdate.RemoveListener(onPost); });
+        // The listeners only count, so they may stay after the test.
+        int pre = 0, post = 0;
+        VG_Controller.OnPreUpdate.AddListener(() => pre++);
+        VG_Controller.OnPostUpdate.AddListener(() => post++);
         Start();
 
         Assert.Contains("Initialized ElleRel SDK (version 1.7.0-free).", log.ToString());
         Assert.Contains("[ElleRel] Registered avatar (#1) with id: " + avatar + ".", log.ToString());
-        Assert.Equal(1, inits);
+        Assert.Single(log.ToString().Split('\n'), l => l.StartsWith("Event: VG_Controller.OnInitialize"));
         Assert.Equal(new[] { T("Wrist_L"), T("Wrist_R") }, VG_Controller.GetHands().Where(h => h.m_avatarID == avatar).Select(h => h.m_hand));
         Assert.Equal(new[] { "Ball", "Cube", "Drawer" }, VG_Controller.GetSelectableObjects().Select(t => t.name).OrderBy(n => n));
 

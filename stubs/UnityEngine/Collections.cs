@@ -8,9 +8,7 @@ namespace Unity.Collections
 {
     public enum Allocator
     {
-        Temp = 2,
-        TempJob = 3,
-        Persistent = 4
+        Temp = 2
     }
 
     /// <summary>A fixed-length array of values, indexed like an array; Dispose releases it.</summary>
@@ -33,17 +31,6 @@ namespace Unity.Collections
                     throw new IndexOutOfRangeException($"Index {index} is out of range of '{Length}' Length.");
                 return m_items[index];
             }
-            set
-            {
-                if (m_items == null || index < 0 || index >= m_items.Length)
-                    throw new IndexOutOfRangeException($"Index {index} is out of range of '{Length}' Length.");
-                m_items[index] = value;
-            }
-        }
-
-        public T[] ToArray()
-        {
-            return m_items == null ? new T[0] : (T[])m_items.Clone();
         }
 
         public void Dispose()

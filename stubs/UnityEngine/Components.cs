@@ -10,12 +10,8 @@ namespace UnityEngine
         public static AudioClip Create(string name) => new AudioClip { name = name };
     }
 
-    public partial class AudioBehaviour : Behaviour
-    {
-    }
-
     /// <summary>Plays clips: each start is printed as "Sound: clip (object)".</summary>
-    public sealed partial class AudioSource : AudioBehaviour
+    public sealed partial class AudioSource : Behaviour
     {
         public AudioClip clip { get; set; }
 

@@ -67,7 +67,8 @@ namespace UnityEngine
 
 namespace UnityEngine.Assertions
 {
-    /// <summary>The program's files name this namespace but call none of its members.</summary>
+    /// <summary>The program's files name this namespace but call none of its members; a namespace
+    /// reaches another assembly only through a type, so this one stays.</summary>
     public static partial class Assert
     {
     }

@@ -228,13 +228,6 @@ namespace UnityEngine
         /// <summary>The target's scripts get OnTriggerEnter(other) at the next physics step.</summary>
         public static void TriggerEnter(GameObject target, Collider other) => s_physicsMessages.Add((target, "OnTriggerEnter", other));
 
-        /// <summary>The target's scripts get OnCollisionEnter(collision with other) at the next physics step.</summary>
-        public static void CollisionEnter(GameObject target, Collider other) =>
-            s_physicsMessages.Add((target, "OnCollisionEnter", new Collision(other)));
-
-        public static void CollisionExit(GameObject target, Collider other) =>
-            s_physicsMessages.Add((target, "OnCollisionExit", new Collision(other)));
-
         static void DeliverPhysicsMessages()
         {
             while (s_physicsMessages.Count > 0)

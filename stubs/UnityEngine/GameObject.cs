@@ -24,7 +24,6 @@ namespace UnityEngine
         }
 
         public Transform transform => m_transform;
-        public GameObject gameObject => this;
         public string tag { get; set; } = "Untagged";
         public bool isStatic { get; set; }
 

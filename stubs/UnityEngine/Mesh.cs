@@ -34,7 +34,6 @@ namespace UnityEngine
         private int[] m_triangles = new int[0];
         private Matrix4x4[] m_bindposes = new Matrix4x4[0];
         private BoneWeight[] m_boneWeights = new BoneWeight[0];
-        private bool m_readable = true;
 
         public Mesh()
         {
@@ -67,15 +66,8 @@ namespace UnityEngine
 
         public int vertexCount => m_vertices.Length;
 
-        /// <summary>False once the mesh data was uploaded with markNoLongerReadable.</summary>
-        public bool isReadable => m_readable;
-
-        /// <summary>Hands the mesh to the GPU; with markNoLongerReadable its data can no longer be read.</summary>
-        public void UploadMeshData(bool markNoLongerReadable)
-        {
-            if (markNoLongerReadable)
-                m_readable = false;
-        }
+        /// <summary>The data stays on the CPU side, so it can always be read.</summary>
+        public bool isReadable => true;
 
         /// <summary>The local-space box around the vertices.</summary>
         public Bounds bounds => BoundsOf(m_vertices);
@@ -170,8 +162,6 @@ namespace UnityEngine
         }
 
         public Mesh sharedMesh { get; set; }
-
-        public Transform rootBone { get; set; }
 
         /// <summary>
         /// Writes the shared mesh, posed by the bones' current world matrices, into mesh: each

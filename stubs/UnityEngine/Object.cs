@@ -10,15 +10,8 @@ namespace UnityEngine
     [Flags]
     public enum HideFlags
     {
-        None = 0,
         HideInHierarchy = 1,
         HideInInspector = 2,
-        DontSaveInEditor = 4,
-        NotEditable = 8,
-        DontSaveInBuild = 16,
-        DontUnloadUnusedAsset = 32,
-        DontSave = 52,
-        HideAndDontSave = 61,
     }
 
     public enum FindObjectsSortMode
@@ -36,11 +29,7 @@ namespace UnityEngine
     public enum PrimitiveType
     {
         Sphere = 0,
-        Capsule = 1,
-        Cylinder = 2,
         Cube = 3,
-        Plane = 4,
-        Quad = 5,
     }
 
     /// <summary>Base of every engine object.</summary>

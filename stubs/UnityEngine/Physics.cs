@@ -1,8 +1,7 @@
 // Stand-in for the Unity engine's physics components (UnityEngine), written for this program:
 // rigid and articulation bodies, joints and colliders as the program uses them. There is no
 // physics simulation: bodies keep their settings and velocities, MovePosition/MoveRotation move
-// the body's Transform (a body joined to it by a FixedJoint moves along), and collision messages
-// come from the host (EngineHost.CollisionEnter).
+// the body's Transform (a body joined to it by a FixedJoint moves along).
 using System;
 
 namespace UnityEngine
@@ -155,11 +154,6 @@ namespace UnityEngine
     /// <summary>What a collision message carries: the other collider.</summary>
     public partial class Collision
     {
-        public Collision(Collider collider)
-        {
-            this.collider = collider;
-        }
-
         public Collider collider { get; }
     }
 }

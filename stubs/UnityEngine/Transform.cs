@@ -40,21 +40,6 @@ namespace UnityEngine
             return false;
         }
 
-        /// <summary>Child by name, or by a path of names separated by '/'.</summary>
-        public Transform Find(string n)
-        {
-            Transform t = this;
-            foreach (string part in n.Split('/'))
-            {
-                Transform next = null;
-                foreach (Transform c in t.m_children)
-                    if (c.name == part) { next = c; break; }
-                if (next == null) return null;
-                t = next;
-            }
-            return t;
-        }
-
         public void SetParent(Transform p) => SetParent(p, true);
 
         /// <summary>Re-parents; with worldPositionStays the world pose (and scale, as far as it can) is kept.</summary>
@@ -83,18 +68,6 @@ namespace UnityEngine
         }
 
         static float Div(float a, float b) => b == 0f ? 0f : a / b;
-
-        public Vector3 localPosition
-        {
-            get => m_localPosition;
-            set { m_localPosition = value; Changed(); }
-        }
-
-        public Quaternion localRotation
-        {
-            get => m_localRotation;
-            set { m_localRotation = Quaternion.Normalize(value); Changed(); }
-        }
 
         public Vector3 localScale
         {
