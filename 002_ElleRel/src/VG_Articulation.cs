@@ -53,14 +53,12 @@ namespace ElleRel
 
         /// <summary>
         /// Takes over a joint configuration (e.g. after the joint was changed by properties), so
-        /// the component shows what the native side now uses. The anchor transform is dropped,
-        /// as the config's anchor is already in the object's frame.
+        /// the component shows what the native side now uses.
         /// </summary>
         public void SetArticulationProperty(VG_ObjectJointConfig config)
         {
             m_type = config.m_jointType;
             m_motionType = config.m_motionType;
-            m_anchor = null;
             m_anchorPosition = config.m_anchorPosition;
             m_anchorRotation = config.m_anchorRotation;
             m_min = config.m_limit.x;

@@ -16,8 +16,6 @@ namespace ElleRel
         [Tooltip("Limited or continuous motion along the joint.")]
         public VG_MotionType m_motionType = VG_MotionType.Limited;
 
-        [Tooltip("Optional transform placing the joint anchor; overrides anchor position and rotation below.")]
-        public Transform m_anchor;
         [Tooltip("Joint anchor (center) in the object's frame.")]
         public Vector3 m_anchorPosition = Vector3.zero;
         [Tooltip("Joint anchor rotation in the object's frame; z is the joint axis, y the planar joint's second axis.")]
@@ -56,20 +54,13 @@ namespace ElleRel
         /// <summary>
         /// Objects hidden from the native side because the user switched their articulation off.
         /// </summary>
-        private static HashSet<int> s_hiddenByUser = new HashSet<int>();
+        private static HashSet<int> m_hiddenByUser = new HashSet<int>();
 
         /// <summary>
-        /// Brings the anchor into the object's frame from m_anchor, if set, and normalizes its
-        /// rotation; must run before ToPQ.
+        /// Normalizes the anchor rotation; must run before ToPQ.
         /// </summary>
         public void Init()
         {
-            if (m_anchor != null)
-            {
-                Quaternion objRotInv = Quaternion.Inverse(transform.rotation);
-                m_anchorPosition = objRotInv * (m_anchor.position - transform.position);
-                m_anchorRotation = objRotInv * m_anchor.rotation;
-            }
             m_anchorRotation = Quaternion.Normalize(m_anchorRotation);
         }
 
@@ -83,12 +74,12 @@ namespace ElleRel
         }
 
         /// <summary>
-        /// True when the user placed the joint center (an anchor transform or a non-zero anchor
-        /// position); otherwise the object's origin serves as the center.
+        /// True when the user placed the joint center (a non-zero anchor position); otherwise the
+        /// object's origin serves as the center.
         /// </summary>
         public bool IsJointCenterSpecified()
         {
-            return m_anchor != null || m_anchorPosition != Vector3.zero;
+            return m_anchorPosition != Vector3.zero;
         }
 
         /// <summary>
@@ -138,13 +129,13 @@ namespace ElleRel
             {
                 return;
             }
-            s_hiddenByUser.Add(transform.GetInstanceID());
+            m_hiddenByUser.Add(transform.GetInstanceID());
             SelectionInterface.m_objectHandler.AddHiddenObject(transform);
         }
 
         protected virtual void OnEnable()
         {
-            if (!VG_Controller.IsEnabled() || !s_hiddenByUser.Remove(transform.GetInstanceID()))
+            if (!VG_Controller.IsEnabled() || !m_hiddenByUser.Remove(transform.GetInstanceID()))
             {
                 return;
             }

@@ -66,12 +66,11 @@ namespace ElleRel
     }
 
     /// <summary>
-    /// Bone of a hand rig that can be tagged: the wrist or the elbow.
+    /// Bone of a hand rig that can be tagged: the wrist.
     /// </summary>
     public enum VG_BoneType
     {
-        WRIST = 0,
-        ELBOW = 1
+        WRIST = 0
     }
 
     /// <summary>

@@ -698,7 +698,7 @@ namespace ElleRel
         /// <summary>
         /// Keeps the delegate handed to the native side alive for as long as it may call back.
         /// </summary>
-        private static readonly VG_Interface.DebugDelegate s_debugCallback = Interface.CallBackFunction;
+        private static readonly VG_Interface.DebugDelegate m_debugCallback = Interface.CallBackFunction;
 
         /// <summary>
         /// Overrides the base Initialize. It sets up the debug callback and then the log file, so
@@ -709,7 +709,7 @@ namespace ElleRel
             // Hands the native side a raw function pointer made from a delegate that wraps
             // Interface.CallBackFunction, so native diagnostic messages come back into managed
             // code.
-            DLLvgsSetDebugFunction(Marshal.GetFunctionPointerForDelegate(s_debugCallback));
+            DLLvgsSetDebugFunction(Marshal.GetFunctionPointerForDelegate(m_debugCallback));
             // Names the log file that native diagnostics are written to. The name goes through
             // ConversionHelper.StringToByteArray because the binding at line 108 takes an IntPtr,
             // not a managed string.

@@ -60,59 +60,12 @@ namespace ElleRel.Helpers
         }
 
         /// <summary>
-        /// The rotation of the upper 3x3 part; its columns are normalized first, so a scaled
-        /// matrix gives the same rotation as an unscaled one.
+        /// The rotation of the upper 3x3 part with its scale removed, so a scaled matrix gives the
+        /// same rotation as an unscaled one.
         /// </summary>
         public static Quaternion ToQuaternion(this Matrix4x4 m)
         {
-            Vector3 c0 = new Vector3(m.m00, m.m10, m.m20);
-            Vector3 c1 = new Vector3(m.m01, m.m11, m.m21);
-            Vector3 c2 = new Vector3(m.m02, m.m12, m.m22);
-            float s0 = c0.magnitude, s1 = c1.magnitude, s2 = c2.magnitude;
-            if (s0 < EPSILON || s1 < EPSILON || s2 < EPSILON)
-            {
-                return Quaternion.identity;
-            }
-            c0 /= s0; c1 /= s1; c2 /= s2;
-
-            float r00 = c0.x, r10 = c0.y, r20 = c0.z;
-            float r01 = c1.x, r11 = c1.y, r21 = c1.z;
-            float r02 = c2.x, r12 = c2.y, r22 = c2.z;
-            float trace = r00 + r11 + r22;
-            float x, y, z, w;
-            if (trace > 0f)
-            {
-                float s = Mathf.Sqrt(trace + 1f) * 2f;
-                w = 0.25f * s;
-                x = (r21 - r12) / s;
-                y = (r02 - r20) / s;
-                z = (r10 - r01) / s;
-            }
-            else if (r00 > r11 && r00 > r22)
-            {
-                float s = Mathf.Sqrt(1f + r00 - r11 - r22) * 2f;
-                w = (r21 - r12) / s;
-                x = 0.25f * s;
-                y = (r01 + r10) / s;
-                z = (r02 + r20) / s;
-            }
-            else if (r11 > r22)
-            {
-                float s = Mathf.Sqrt(1f + r11 - r00 - r22) * 2f;
-                w = (r02 - r20) / s;
-                x = (r01 + r10) / s;
-                y = 0.25f * s;
-                z = (r12 + r21) / s;
-            }
-            else
-            {
-                float s = Mathf.Sqrt(1f + r22 - r00 - r11) * 2f;
-                w = (r10 - r01) / s;
-                x = (r02 + r20) / s;
-                y = (r12 + r21) / s;
-                z = 0.25f * s;
-            }
-            return Quaternion.Normalize(new Quaternion(x, y, z, w));
+            return m.rotation;
         }
 
         public static void ToPQ(this Matrix4x4 m, out Vector3 p, out Quaternion q)
