@@ -5,7 +5,6 @@ using System.Linq;
 using ElleRel;
 using Host;
 using UnityEngine;
-using UnityEngine.Events;
 using Xunit;
 using RC = ElleRel.VG_Core.vgsReturnCode;
 

@@ -273,7 +273,6 @@ struct Engine
     std::vector<Frame> recorded, playback;
     // grasp DB
     std::vector<Grasp> grasps;
-    std::vector<uint8_t> injectedDB;
     int32_t nextGraspId = 1;
     std::map<int32_t, std::vector<float>> rootBoxes; // mesh boxes fitted before objects register
 };
@@ -530,18 +529,17 @@ API int32_t vgsRegisterObjects(void* transforms, uint32_t n)
     return SUCCESS;
 }
 API int32_t vgsRegisterObjectsOnline(void* transforms, uint32_t n) { return vgsRegisterObjects(transforms, n); }
-static void releaseFromHands(int32_t objectID, bool report)
+static void releaseFromHands(int32_t objectID)
 {
     for (auto& kv : E.hands)
     {
         Hand& h = kv.second;
         if (h.held == objectID)
         {
-            if (report) E.justReleased.push_back(objectID);
             h.held = -1;
             h.mode = kModeEmpty;
         }
-        if (h.selected == objectID && !report) h.selected = -1;
+        if (h.selected == objectID) h.selected = -1;
     }
 }
 API int32_t vgsDeleteObjectAndDownstream(int32_t id)
@@ -556,7 +554,7 @@ API int32_t vgsDeleteObjectAndDownstream(int32_t id)
     }
     for (int32_t d : doomed)
     {
-        releaseFromHands(d, false);
+        releaseFromHands(d);
         E.objects.erase(d);
         E.hidden.erase(d);
     }
@@ -1801,7 +1799,6 @@ API int32_t vgsInjectGraspDBFromBuffer(const uint8_t* buffer, uint32_t length, i
     if (!buffer || length == 0) return ARGUMENT_ERROR;
     // Only a DB in this stand-in's format is read; other bytes are refused and the grasps stay.
     if (!parseGraspDB(std::string((const char*)buffer, length), overwrite != 0)) return ARGUMENT_ERROR;
-    E.injectedDB.assign(buffer, buffer + length);
     return SUCCESS;
 }
 static int32_t writeGrasps(const char* file)
