@@ -78,7 +78,7 @@ public class RoomGameTests
     public void Teleport_TheAnchorFadesInDashesLandsAndFadesOut()
     {
         var o = Run("deselect Carpet", "step 3", "show Fade", "show Camera", "wait 0.3", "show Camera", "wait 0.2", "show Fade");
-        Assert.Equal(new[] { "(0, 1.6, 0)", "(0, 0, 8)" }, Regex.Matches(o, "Camera: active, position (.*)").Select(m => m.Groups[1].Value.Trim()));
+        Assert.Equal(new[] { "(0, 1.6, 0)", "(0, 1.6, 8)" }, Regex.Matches(o, "Camera: active, position (.*)").Select(m => m.Groups[1].Value.Trim()));
         var alphas = Alphas(o);
         Assert.True(alphas[0] > 0f && alphas[1] == 0f);
     }
@@ -150,7 +150,7 @@ public class RoomGameTests
     public void Teleport_ATriggerDuringTheDashIsDropped()
     {
         var o = Run("deselect Carpet", "wait 0.15", "move CarpetAnchor 0 0 12", "deselect Carpet", "wait 1", "show Camera");
-        Assert.Contains("Camera: active, position (0, 0, 8)", o);
+        Assert.Contains("Camera: active, position (0, 1.6, 8)", o);
     }
 
     [Fact]

@@ -96,10 +96,11 @@ public class TeleportAnchorWithFade : TeleportationAnchor
 
         // --- Smooth dash while faded ---
         Camera cam = xrOrigin.Camera;
-        // These are camera positions, so the head itself lands on the anchor; rotation is left
-        // unchanged.
+        // These are camera positions: the head lands its standing height above the anchor;
+        // rotation is left unchanged.
         Vector3 start = cam.transform.position;
-        Vector3 target = teleportAnchorTransform.position;
+        Vector3 target = teleportAnchorTransform.position
+            + xrOrigin.Origin.transform.up * xrOrigin.CameraInOriginSpaceHeight;
 
         float t = 0f;
         // Guards the division; at 0.25 s and 90 fps, t grows about 0.044 a frame, so the dash
