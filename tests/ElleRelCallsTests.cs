@@ -113,6 +113,10 @@ public class ElleRelCallsTests : IDisposable
         Assert.Equal("SUCCESS", Call("ReleaseGesture {0} LEFT"));
         Assert.Equal("SUCCESS, gesture = UNKNOWN_GESTURETYPE", Call("GetCurrentGesture {0} LEFT"));
         Assert.NotEqual("SUCCESS", Call("MakeGesture 7 LEFT PUSH_GESTURE"));
+        // Once the layer is released the calls answer that, rather than failing.
+        VG_Controller.Release();
+        Assert.Equal("DLL_NOT_INITIALIZED, gesture = UNKNOWN_GESTURETYPE", Call("GetCurrentGesture {0} LEFT"));
+        Assert.Equal("0, wristControllers = []", Call("GetExternalControllers VG_ControllerProfiles/VG_CP_XRHand"));
     }
 
     /// <summary>Holds the Ball, moves it 1.2 m/s along x and lets go; the velocity it leaves with.</summary>

@@ -96,6 +96,9 @@ public class ElleRelStartTests : IDisposable
     public void Hands_FollowTheDeviceAndItsTrigger()
     {
         Start();
+        // The sensor is on from the first physics step that the device tracks.
+        Run("hand left 9.7 1 0", "step");
+        Near(new Vector3(9.7f, 1f, 0f), T("Wrist_L").position);
         Vector3 finger = T("Index2_R").position - T("Wrist_R").position;
         Run("hand right 10.3 1.1 0.2 grab 0.3", "wait 0.1");
         Near(new Vector3(10.3f, 1.1f, 0.2f), T("Wrist_R").position);

@@ -66,6 +66,19 @@ namespace Tests
         }
 
         [Fact]
+        public void BoneWithASensorBodyAndNoArticulationBodyMovesThere()
+        {
+            VG_TransformDataHelper.Init();
+            GameObject go = new GameObject("Wrist");
+            VG_Bone bone = new VG_Bone(go.transform, 0) { m_sensorBody = go.AddComponent<Rigidbody>() };
+
+            bone.MoveTo(Matrix4x4.TRS(new Vector3(1f, 2f, 3f), Quaternion.identity, Vector3.one));
+            VG_SelectionInterface.DLLvgsTransformDataDelete(bone.m_transformData);
+
+            AssertNear(new Vector3(1f, 2f, 3f), go.transform.position);
+        }
+
+        [Fact]
         public void ActiveComponentIsTheEnabledArticulation()
         {
             GameObject go = new GameObject("Drawer");

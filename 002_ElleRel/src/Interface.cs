@@ -92,11 +92,9 @@ namespace ElleRel
                     dllLoadUtils.FreeLibrary(dll);
                     errorCode = Marshal.GetLastWin32Error();
                 }
-
-                // A zero entry is appended for every freed library instead of clearing the list,
-                // so the list stays non-empty after unloading.
-                hSupplementaryDLLs.Add(Int0);
             }
+            // The list is emptied, failed handles too, so a later Initialize loads again.
+            hSupplementaryDLLs.Clear();
         }
         private VG_ReturnCode LoadLibraries(string dllHint)
         {
@@ -148,8 +146,8 @@ namespace ElleRel
         }
         protected VG_ReturnCode Initialize(string dllHint)
         {
-            // Any entry in the handle list, even a zero one left by unloading, counts as already
-            // loaded, so a second call returns success without loading again.
+            // Any entry in the handle list counts as already loaded, so a second call returns
+            // success without loading again; unloading empties the list.
             if (hSupplementaryDLLs.Count() > 0)
             {
                 return VG_ReturnCode.SUCCESS;
@@ -361,9 +359,10 @@ namespace ElleRel
                 }
             }
 
-            // The native transform data is deleted on success and on failure; the only early exits
-            // return before it is created.
+            // The native transform data and the baked mesh are deleted on success and on failure;
+            // the only early exits return before the transform data is created.
             VG_SelectionInterface.DLLvgsTransformDataDelete(transformDataHandle);
+            Object.DestroyImmediate(colliderMesh);
             return result;
         }
         internal ReturnCodeInternal RegisterRig(

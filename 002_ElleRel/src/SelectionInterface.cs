@@ -731,17 +731,18 @@ namespace ElleRel
                     {
                         continue;
                     }
-                    // After the loop this holds the tracking flag from before Compute of the last
-                    // controller examined. That is the tracking controller if the loop broke,
-                    // otherwise the last one in the list. It is then passed to SetSensorActive for
-                    // the hand.
+                    // wasTracked holds a controller's tracking flag from before its Compute;
+                    // isTracked says whether one tracks this step, and is passed to
+                    // SetSensorActive for the hand.
                     bool wasTracked = false;
+                    bool isTracked = false;
                     foreach (VG_ExternalController wristController in wristControllers)
                     {
                         wasTracked = wristController.m_isTracking;
                         wristController.m_isTracking = wristController.Compute();
                         if (wristController.m_isTracking)
                         {
+                            isTracked = true;
                             // On the change from untracked to tracked, the sensor is activated and
                             // the controller's profile is applied to every sensor setup of the
                             // avatar.
@@ -794,7 +795,7 @@ namespace ElleRel
                             break;
                         }
                     }
-                    SetSensorActive(avatarHandle.m_avatarID, hand, wasTracked);
+                    SetSensorActive(avatarHandle.m_avatarID, hand, isTracked);
                 }
                 // Sends the whole transform buffer once per avatar, after both hands, even if
                 // neither hand was tracking this step.
@@ -1053,6 +1054,8 @@ namespace ElleRel
             {
                 if (DLLvgsGetReplayStartWristPose(avatarID, obj.m_transformData, transformLeft, transformRight) != VG_IReturnCode.SUCCESS)
                 {
+                    DLLvgsTransformDataDelete(transformLeft);
+                    DLLvgsTransformDataDelete(transformRight);
                     return VG_ReturnCode.DLL_FUNCTION_FAILED;
                 }
             }
@@ -1060,6 +1063,8 @@ namespace ElleRel
             {
                 if (DLLvgsGetReplayStartWristPose(avatarID, VG_Interface.Int0, transformLeft, transformRight) != VG_IReturnCode.SUCCESS)
                 {
+                    DLLvgsTransformDataDelete(transformLeft);
+                    DLLvgsTransformDataDelete(transformRight);
                     return VG_ReturnCode.DLL_FUNCTION_FAILED;
                 }
             }

@@ -46,8 +46,11 @@ namespace ElleRel {
                 m_sensorBody.angularVelocity = Vector3.zero;
                 m_sensorBody.MovePosition(m.ToPosition());
                 m_sensorBody.MoveRotation(m.ToQuaternion());
-                m_articulationBody.linearVelocity = Vector3.zero;
-                m_articulationBody.angularVelocity = Vector3.zero;
+                if (m_articulationBody != null)
+                {
+                    m_articulationBody.linearVelocity = Vector3.zero;
+                    m_articulationBody.angularVelocity = Vector3.zero;
+                }
                 return;
             }
 			// Only bones with neither body are moved directly through their transform.

@@ -103,6 +103,18 @@ namespace ElleRel
             m_colliding = false;
             return;
         }
+
+        private void OnDestroy()
+        {
+            // A tracker destroyed while touching gets no exit, so the contacts it recorded go with it.
+            foreach (Collider c in new List<Collider>(m_colliders.Keys))
+            {
+                if (m_colliders[c] == this)
+                {
+                    m_colliders.Remove(c);
+                }
+            }
+        }
     }
 
     /// <summary>
@@ -416,14 +428,14 @@ namespace ElleRel
         public static void DisconnectObjectOnHand(VG_HandStatus hand)
         {
             VG_Object obj;
-            // The result is not checked; obj stays null if the object is not registered.
+            // obj stays null if the object is not registered; its joint is then removed all the same.
             SelectionInterface.m_objectHandler.TryGetObject(hand.m_selectedObject.GetInstanceID(), out obj);
             // search for joint of this object and hand combination
             if (m_objectGrabJoints.TryGetValue(hand.m_selectedObject.gameObject, out GameObject jointObject))
             {
                 // The helper is kept while indirect hands still hold the object, so they keep it
                 // connected.
-                if (obj.m_indirectHands.Count == 0)
+                if (obj == null || obj.m_indirectHands.Count == 0)
                 {
                     // joint found, delete
                     GameObject.DestroyImmediate(jointObject);
@@ -433,7 +445,10 @@ namespace ElleRel
             }
 
             // Setup for selection
-            obj.RecoverPhysicalPropertyForGrabbing();
+            if (obj != null)
+            {
+                obj.RecoverPhysicalPropertyForGrabbing();
+            }
         }
 
         /** @brief Disconnect the selected object and hand. */

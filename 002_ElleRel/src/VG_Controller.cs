@@ -1810,6 +1810,12 @@ namespace ElleRel
         /** \cond INTERNAL */
         public static int GetExternalControllers(VG_ControllerProfile profile, out Dictionary<Transform, List<VG_ExternalController>> wristControllers)
         {
+            if (!IsEnabled())
+            {
+                wristControllers = new Dictionary<Transform, List<VG_ExternalController>>();
+                return 0;
+            }
+
             return m_selectionInterface.GetExternalControllers(profile, out wristControllers);
         }
         
@@ -2588,6 +2594,11 @@ namespace ElleRel
         {
             // The gesture is preset to unknown before the interface is asked.
             gesture = VG_GestureType.UNKNOWN_GESTURETYPE;
+            if (!IsEnabled())
+            {
+                return VG_ReturnCode.DLL_NOT_INITIALIZED;
+            }
+
             return m_selectionInterface.GetCurrentGesture(avatarID, side, out gesture);
         }
         

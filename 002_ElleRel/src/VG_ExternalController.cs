@@ -267,7 +267,7 @@ namespace ElleRel
                     int parentID = m_mapping.GetParent(i);
                     // The parent must already be in m_limbs; IDs are visited in ascending order,
                     // so this holds when a parent's ID is lower than its child's.
-                    if (parentID >= 0 && parentID <= m_limbs.Count)
+                    if (parentID >= 0 && m_limbs.ContainsKey(parentID))
                     {
                         limb.transform.SetParent(m_limbs[parentID].transform, true);
                     }
@@ -289,6 +289,7 @@ namespace ElleRel
                     }
                     else
                     {
+                        line.enabled = true;
                         Matrix4x4 m1 = m_poses[parentID];
                         line.SetPosition(0, originPos + originRot * (Vector3)m1.GetColumn(3));
                         line.SetPosition(1, originPos + originRot * (Vector3)m.GetColumn(3));

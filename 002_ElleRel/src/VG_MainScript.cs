@@ -30,7 +30,7 @@ namespace ElleRel
                 return null;
             }
 
-            scripts.Reverse();
+            System.Array.Reverse(scripts);
             m_instance = scripts[0];
 
             for (int i = 1; i < scripts.Length; i++)

@@ -156,8 +156,9 @@ namespace ElleRel
             if(axis1 == Vector3.zero)
             {
                 var a = axis0;
-                // If all three components are equal, no swap happens, a equals axis0, and the
-                // cross product is zero.
+                // If all three components are equal, no swap happens and a equals axis0; a swap
+                // of x and y can also give -axis0, as for (1,-1,0). Both cross to zero, and then
+                // the z axis, off axis0's line in both cases, is crossed instead.
                 if(axis0.x != axis0.y)
                 {
                     a = new Vector3(a.y, a.x, a.z);
@@ -171,6 +172,10 @@ namespace ElleRel
                     a = new Vector3(a.x, a.z, a.y);
                 }
                 axis1 = Vector3.Cross(axis0, a);
+                if (axis1 == Vector3.zero)
+                {
+                    axis1 = Vector3.Cross(axis0, Vector3.forward);
+                }
             }
             m_jointConfig.m_anchorRotation = Quaternion.LookRotation(axis0, axis1);
             float l0 = 0, l1 = 0;

@@ -435,6 +435,7 @@ namespace ElleRel
                 }
                 if (runtime && m_objects.ContainsKey(obj.GetInstanceID()))
                 {
+                    VG_SelectionInterface.DLLvgsTransformDataDelete(m_objects[obj.GetInstanceID()].m_transformData);
                     m_objects[obj.GetInstanceID()] = new VG_Object(obj);
                     new_objects.Add(obj.GetInstanceID());
                 }
@@ -542,7 +543,7 @@ namespace ElleRel
             bool hasShapes = VG_SelectionInterface.DLLvgsHasShapes(hashProcessor.m_hash);
 
             // With neither grasps nor shapes a root box is fitted as a fallback; hasShapes is
-            // false in this branch, so the object is listed as OBJECT_NO_GRASPS.
+            // false in this branch, so the object is listed as OBJECT_NO_BAKE.
             if (graspCount <= 0 && !hasShapes)
             {
                 ObjectProcessorForFallback processor = new ObjectProcessorForFallback(selectedObject.gameObject);
@@ -551,7 +552,7 @@ namespace ElleRel
                     processor.Run();
                 }
 
-                m_unbakedObjects[hasShapes ? VG_ReturnCode.OBJECT_NO_BAKE : VG_ReturnCode.OBJECT_NO_GRASPS].Add(selectedObject);
+                m_unbakedObjects[hasShapes ? VG_ReturnCode.OBJECT_NO_GRASPS : VG_ReturnCode.OBJECT_NO_BAKE].Add(selectedObject);
             }
             else if (graspCount == 0)
             {

@@ -78,19 +78,22 @@ namespace ElleRel
         }
 
         /// <summary>
-        /// Averages all 10 slots, even empty ones, so 3 samples of 9 m/s give 2.7 m/s.
+        /// Averages the slots written since Start (a zero timestamp marks an empty one), so 3
+        /// samples of 9 m/s give 9 m/s.
         /// </summary>
         public void GetVelocities(out Vector3 velocity, out Vector3 angularVelocity)
         {
             Vector3 v = Vector3.zero;
             Vector3 av = Vector3.zero;
+            int samples = 0;
             for (int i = 0; i < m_maxFrames; ++i)
             {
                 v += m_velocities[i];
                 av += m_angularVelocities[i];
+                if (m_times[i] != 0f) ++samples;
             }
-            velocity = v / m_maxFrames;
-            angularVelocity = av / m_maxFrames;
+            velocity = v / System.Math.Max(samples, 1);
+            angularVelocity = av / System.Math.Max(samples, 1);
         }
 
         internal Vector3 ComputeSmoothedVelocity(Vector3[] velocityFrames)
