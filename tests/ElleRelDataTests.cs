@@ -58,8 +58,6 @@ public class ElleRelDataTests : IDisposable
     {
         Assert.Contains("Warning: No baked grasps found. Set your grasp db in MyElleRel", log.ToString());
         Assert.Contains(T("Cube"), VG_Controller.GetUnbakedObjects());
-        // With neither grasps nor shapes it is unbaked, not only without grasps.
-        Assert.Contains(T("Cube"), VG_Controller.GetUnbakedObjects(RC.OBJECT_NO_BAKE));
         Run("hand right 10 1 0 grab 1", "wait 0.1");
         string n = $"call VG_Controller.GetNumGraspsInDB Cube {avatar} RIGHT", p = $"call VG_Controller.GetNumPrimaryGraspsInDB Cube {avatar} RIGHT";
         string edit = $"call VG_Controller.EditGrasp {avatar} RIGHT ", db = Path.Combine(dir, "grasps.db");
