@@ -1,5 +1,5 @@
 // Stand-in for the native grasp engine "ellerel-selection", written for this program from the way
-// its C# layer (src/ElleRel/VG_SelectionInterface.2.cs) calls it. It is not a grasp
+// its C# layer (src/ElleRel/VG_SelectionInterface.cs) calls it. It is not a grasp
 // synthesiser: it keeps what the C# side hands it (transform-data records, objects, avatars and
 // their bones, sensors and hand input, weights, gestures, a recording, a grasp DB, settings) and
 // answers from that, with a few plain rules:
