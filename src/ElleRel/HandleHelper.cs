@@ -11,7 +11,7 @@ namespace ElleRel
     {
         public int count = 0;
         public bool valid = false;
-        public nint ptr = VG_Interface.Int0;
+        public nint ptr = IntPtr.Zero;
         private GCHandle? pinnedArray = null;
 
         public HandleHelper(nint _ptr, int num, int denominator = 1)

@@ -55,9 +55,9 @@ namespace ElleRel
         }
         private System.IntPtr LoadLibraryWrapper(string lib_path, string lib_name)
         {
-            IDllLoadUtils dllLoadUtils = MachineHelper.IsLinux() ? new DllLoadUtilsLinux() : (IDllLoadUtils)new DllLoadUtilsWindows();
+            IDllLoadUtils dllLoadUtils = MachineHelper.IsLinux() ? new DllLoadUtilsLinux() : new DllLoadUtilsWindows();
             System.IntPtr pluginHandle = dllLoadUtils.LoadLibrary(lib_path + lib_name);
-            if (pluginHandle == Int0)
+            if (pluginHandle == System.IntPtr.Zero)
             {
                 VG_Debug.LogError("Library '" + lib_name + "' not found at " + lib_path + ".\n Notice: this usually means that libraries on which " + lib_name + " is dependent on are not correctly attached or attached in the wrong order.");
             }
@@ -72,7 +72,7 @@ namespace ElleRel
             var reversedDLLList = new List<System.IntPtr>();
             foreach (var dllRef in hSupplementaryDLLs)
             {
-                if (dllRef != Int0)
+                if (dllRef != System.IntPtr.Zero)
                 {
                     reversedDLLList.Add(dllRef);
                 }
@@ -82,7 +82,7 @@ namespace ElleRel
             // it was loaded after.
             reversedDLLList.Reverse();
 
-            IDllLoadUtils dllLoadUtils = MachineHelper.IsLinux() ? new DllLoadUtilsLinux() : (IDllLoadUtils)new DllLoadUtilsWindows();
+            IDllLoadUtils dllLoadUtils = MachineHelper.IsLinux() ? new DllLoadUtilsLinux() : new DllLoadUtilsWindows();
 
             foreach (var dll in reversedDLLList)
             {
@@ -107,7 +107,7 @@ namespace ElleRel
             string path = MachineHelper.GetDllPath(dllHint);
             string name = MachineHelper.GetDllName(dllHint);
 
-            if (LoadLibraryWrapper(path, name) == Int0)
+            if (LoadLibraryWrapper(path, name) == System.IntPtr.Zero)
             {
                 VG_Debug.LogError("Could not create native library handle to " + name + ".");
                 UnloadLibraries();
@@ -119,8 +119,8 @@ namespace ElleRel
             string dllInfo = "";
             foreach (System.IntPtr dll in hSupplementaryDLLs)
             {
-                dllInfo += "(" + dll.ToString() + ") " + (dll == Int0 ? "failed" : "ready") + "\n";
-                if (dll == Int0) dllNotAvailable = true;
+                dllInfo += "(" + dll.ToString() + ") " + (dll == System.IntPtr.Zero ? "failed" : "ready") + "\n";
+                if (dll == System.IntPtr.Zero) dllNotAvailable = true;
             }
             if (dllNotAvailable)
             {
@@ -132,9 +132,9 @@ namespace ElleRel
         }
         static private System.IntPtr getDLLFunction(System.IntPtr dll, string name)
         {
-            IDllLoadUtils dllLoadUtils = MachineHelper.IsLinux() ? new DllLoadUtilsLinux() : (IDllLoadUtils)new DllLoadUtilsWindows();
+            IDllLoadUtils dllLoadUtils = MachineHelper.IsLinux() ? new DllLoadUtilsLinux() : new DllLoadUtilsWindows();
             System.IntPtr handle = dllLoadUtils.GetProcAddress(dll, name);
-            if (handle == Int0)
+            if (handle == System.IntPtr.Zero)
             {
                 VG_Debug.LogError(name + " entry point could not be found. Could not fully initialize ElleRel library.");
             }
@@ -250,7 +250,7 @@ namespace ElleRel
 
             if (VG_SelectionInterface.DLLvgsCreateSensor(
                 avatarHandle.m_avatarID,
-                primaryType, secondaryType, VG_HandSide.UNKNOWN_HANDSIDE) != 0)
+                primaryType, secondaryType, VG_HandSide.UNKNOWN_HANDSIDE) != ReturnCodeInternal.SUCCESS)
             {
                 VG_Debug.LogError("[ElleRel] Initializing sensors failed.");
                 return ReturnCodeInternal.SENSOR_REGISTRATION_FAILED;
@@ -306,7 +306,7 @@ namespace ElleRel
                 VG_UrdfType.HUMANOID_HAND,
                 avatarHandle.m_transformsHandle.ptr, (uint)avatarHandle.m_transformsHandle.count,
                 transformDataHandle,
-                vertices.ptr, (uint)vertices.count, indices.ptr, (uint)indices.count, 3, false) < 0)
+                vertices.ptr, (uint)vertices.count, indices.ptr, (uint)indices.count, 3, false) < ReturnCodeInternal.SUCCESS)
             {
                 result = ReturnCodeInternal.AVATAR_REGISTRATION_FAILED;
             }
@@ -331,14 +331,14 @@ namespace ElleRel
                         // Clusters are keyed by the bone transform's instance ID rather than its
                         // index in the renderer's bone list, so the same ID has to identify the
                         // bone on the native side.
-                        int instantID = bones[bw.boneIndex].GetInstanceID();
-                        if (!boneToVertices.ContainsKey(instantID))
+                        int boneInstanceID = bones[bw.boneIndex].GetInstanceID();
+                        if (!boneToVertices.ContainsKey(boneInstanceID))
                         {
-                            boneToVertices[instantID] = new List<int>();
-                            boneToWeights[instantID] = new List<float>();
+                            boneToVertices[boneInstanceID] = new List<int>();
+                            boneToWeights[boneInstanceID] = new List<float>();
                         }
-                        boneToVertices[instantID].Add(i);
-                        boneToWeights[instantID].Add(bw.weight);
+                        boneToVertices[boneInstanceID].Add(i);
+                        boneToWeights[boneInstanceID].Add(bw.weight);
                         j++;
                     }
                 }
@@ -351,7 +351,7 @@ namespace ElleRel
                         avatarHandle.m_avatarID, item.Key, indice.ptr, weights.ptr, item.Value.Count());
                     // Only a positive result stops the loop and fails registration; zero and
                     // negative results both count as success here.
-                    if (res > 0)
+                    if (res > ReturnCodeInternal.SUCCESS)
                     {
                         result = ReturnCodeInternal.AVATAR_REGISTRATION_FAILED;
                         break;
@@ -370,8 +370,7 @@ namespace ElleRel
             VG_SensorSetup primarySensor = null, VG_SensorSetup secondarySensor = null)
         {
             ReturnCodeInternal result = ReturnCodeInternal.SUCCESS;
-            var urdfType = avatarHandle.m_avatar.m_urdf;
-            switch (urdfType)
+            switch (avatarHandle.m_avatar.m_urdf)
             {
                 case VG_UrdfType.HUMANOID_HAND:
                     result = RegisterHumanoidRigAndMesh(avatarHandle);
@@ -387,7 +386,7 @@ namespace ElleRel
                             avatarHandle.m_avatarID, type, avatarHandle.m_avatar.m_isRemote,
                             SelectionInterface.m_debugSettings != null && SelectionInterface.m_debugSettings.m_saveDebugFiles,
                             System.IntPtr.Zero,
-                            avatarHandle.m_avatar.m_isMirror) != 0)
+                            avatarHandle.m_avatar.m_isMirror) != ReturnCodeInternal.SUCCESS)
                         {
                             result = ReturnCodeInternal.AVATAR_REGISTRATION_FAILED;
                         }

@@ -558,8 +558,7 @@ namespace ElleRel
 
         internal VG_ReturnCode SetAvatarMirrorHandControl(int avatarID, bool mirrorHand)
         {
-            VG_IReturnCode status = DLLvgsSetAvatarMirrorHandControl(avatarID, mirrorHand);
-            if (status != VG_IReturnCode.SUCCESS)
+            if (DLLvgsSetAvatarMirrorHandControl(avatarID, mirrorHand) != VG_IReturnCode.SUCCESS)
             {
                 return VG_ReturnCode.DLL_FUNCTION_FAILED;
             }
@@ -641,8 +640,8 @@ namespace ElleRel
             {
                 foreach (VG_ExternalController controller in kv.Value)
                 {
-                    string site = controller.GetType().ToString().Split('.').Last();
-                    if (!profile.m_controllerClasses.Contains(site))
+                    string className = controller.GetType().ToString().Split('.').Last();
+                    if (!profile.m_controllerClasses.Contains(className))
                     {
                         continue;
                     }
@@ -723,7 +722,7 @@ namespace ElleRel
                 foreach (VG_HandSide hand in new List<VG_HandSide> { VG_HandSide.LEFT, VG_HandSide.RIGHT })
                 {
                     // Hands whose wrist bone cannot be resolved are skipped.
-                    if (VG_Controller.GetBone(avatarHandle.m_avatarID, hand, VG_BoneType.WRIST, out int wristID, out Matrix4x4 avatarHand) == null)
+                    if (VG_Controller.GetBone(avatarHandle.m_avatarID, hand, VG_BoneType.WRIST, out int wristID, out Matrix4x4 _) == null)
                     {
                         continue;
                     }
@@ -1048,7 +1047,7 @@ namespace ElleRel
 
             IntPtr transformLeft = VG_TransformDataHelper.CreateDefaultTransformData();
             IntPtr transformRight = VG_TransformDataHelper.CreateDefaultTransformData();
-            // Without a selected or registered object, Int0 is passed in place of object transform
+            // Without a selected or registered object, IntPtr.Zero is passed in place of object transform
             // data.
             if (selectedObject != null && m_objectHandler.TryGetObject(selectedObject.GetInstanceID(), out VG_Object obj))
             {
@@ -1061,7 +1060,7 @@ namespace ElleRel
             }
             else
             {
-                if (DLLvgsGetReplayStartWristPose(avatarID, VG_Interface.Int0, transformLeft, transformRight) != VG_IReturnCode.SUCCESS)
+                if (DLLvgsGetReplayStartWristPose(avatarID, IntPtr.Zero, transformLeft, transformRight) != VG_IReturnCode.SUCCESS)
                 {
                     DLLvgsTransformDataDelete(transformLeft);
                     DLLvgsTransformDataDelete(transformRight);
@@ -1081,7 +1080,7 @@ namespace ElleRel
 
         internal VG_ReturnCode StartReplay(int avatarID, Transform selectedObject)
         {
-            // Falls back to Int0 when the object is null or not registered, so replay still starts
+            // Falls back to IntPtr.Zero when the object is null or not registered, so replay still starts
             // without an object.
             if (selectedObject != null && m_objectHandler.TryGetObject(selectedObject.GetInstanceID(), out VG_Object obj))
             {
@@ -1091,7 +1090,7 @@ namespace ElleRel
                 }
                 return VG_ReturnCode.DLL_FUNCTION_FAILED;
             }
-            if (DLLvgsStartReplay(avatarID, VG_Interface.Int0) == VG_IReturnCode.SUCCESS)
+            if (DLLvgsStartReplay(avatarID, IntPtr.Zero) == VG_IReturnCode.SUCCESS)
             {
                 return VG_ReturnCode.SUCCESS;
             }
@@ -1197,18 +1196,18 @@ namespace ElleRel
         /// </summary>
         internal VG_ReturnCode GetObjectZeroPose(int objectID, out Vector3 p, out Quaternion q, bool isJointAnchor = true)
         {
-            IntPtr id = VG_TransformDataHelper.CreateDefaultTransformData();
+            IntPtr transform = VG_TransformDataHelper.CreateDefaultTransformData();
 
-            if (DLLvgsGetObjectZeroPose(objectID, isJointAnchor, id) != VG_IReturnCode.SUCCESS)
+            if (DLLvgsGetObjectZeroPose(objectID, isJointAnchor, transform) != VG_IReturnCode.SUCCESS)
             {
                 p = Vector3.zero;
                 q = Quaternion.identity;
-                DLLvgsTransformDataDelete(id);
+                DLLvgsTransformDataDelete(transform);
                 return VG_ReturnCode.DLL_FUNCTION_FAILED;
             }
-            Matrix4x4 m = DLLvgsTransformDataGetMatrix(id).ToMatrix();
+            Matrix4x4 m = DLLvgsTransformDataGetMatrix(transform).ToMatrix();
             m.ToPQ(out p, out q);
-            DLLvgsTransformDataDelete(id);
+            DLLvgsTransformDataDelete(transform);
             return VG_ReturnCode.SUCCESS;
         }
 
@@ -1246,18 +1245,18 @@ namespace ElleRel
         }
         static internal VG_ReturnCode GetPhysicalObjectTargetPose(int objectID, out Vector3 p, out Quaternion q)
         {
-            IntPtr id = VG_TransformDataHelper.CreateDefaultTransformData();
+            IntPtr transform = VG_TransformDataHelper.CreateDefaultTransformData();
 
-            if (DLLvgsGetPhysicalObjectTargetPose(objectID, id) != VG_IReturnCode.SUCCESS)
+            if (DLLvgsGetPhysicalObjectTargetPose(objectID, transform) != VG_IReturnCode.SUCCESS)
             {
                 p = Vector3.zero;
                 q = Quaternion.identity;
-                DLLvgsTransformDataDelete(id);
+                DLLvgsTransformDataDelete(transform);
                 return VG_ReturnCode.DLL_FUNCTION_FAILED;
             }
-            Matrix4x4 m = DLLvgsTransformDataGetMatrix(id).ToMatrix();
+            Matrix4x4 m = DLLvgsTransformDataGetMatrix(transform).ToMatrix();
             m.ToPQ(out p, out q);
-            DLLvgsTransformDataDelete(id);
+            DLLvgsTransformDataDelete(transform);
             return VG_ReturnCode.SUCCESS;
         }
 
@@ -1269,25 +1268,25 @@ namespace ElleRel
         internal Transform GetPushCircle(int avatarID, VG_HandSide handSide,
             out Vector3 p, out Quaternion r, out float radius, out bool inContact)
         {
-            IntPtr id = VG_TransformDataHelper.CreateDefaultTransformData();
+            IntPtr transform = VG_TransformDataHelper.CreateDefaultTransformData();
 
-            if (DLLvgsGetPushCircle(avatarID, handSide, id) != VG_IReturnCode.SUCCESS)
+            if (DLLvgsGetPushCircle(avatarID, handSide, transform) != VG_IReturnCode.SUCCESS)
             {
                 p = Vector3.zero;
                 r = Quaternion.identity;
                 radius = 0f;
                 inContact = false;
-                DLLvgsTransformDataDelete(id);
+                DLLvgsTransformDataDelete(transform);
                 return null;
             }
-            Matrix4x4 m = DLLvgsTransformDataGetMatrix(id).ToMatrix();
+            Matrix4x4 m = DLLvgsTransformDataGetMatrix(transform).ToMatrix();
             p = m.ToPosition();
             r = m.ToQuaternion();
             radius = m.ToScale().x;
             // Any parent ID other than 1 counts as not in contact.
-            inContact = DLLvgsTransformDataGetParentId(id) == 1;
-            int objectInstanceID = DLLvgsTransformDataGetId(id);
-            DLLvgsTransformDataDelete(id);
+            inContact = DLLvgsTransformDataGetParentId(transform) == 1;
+            int objectInstanceID = DLLvgsTransformDataGetId(transform);
+            DLLvgsTransformDataDelete(transform);
             return m_objectHandler.TryGetObject(objectInstanceID, out VG_Object obj) ? obj.m_transform : null;
         }
 
@@ -1725,21 +1724,21 @@ namespace ElleRel
 
             VG_JointType jointType = (VG_JointType)type;
 
-            float GLobalJointState = DLLvgsGetObjectJointState(selectedObject.GetInstanceID());
+            float state = DLLvgsGetObjectJointState(selectedObject.GetInstanceID());
 
             if (jointType == VG_JointType.REVOLUTE || jointType == VG_JointType.CONE)
             {
                 // RADIANS TO DEGREES
-                GLobalJointState *= Mathf.Rad2Deg;
+                state *= Mathf.Rad2Deg;
             }
             else if (jointType == VG_JointType.PLANAR)
             {
                 // Planar primary states use the opposite sign on the native side, so they are
                 // negated here and again in ConvertJointState1.
-                GLobalJointState *= -1;
+                state *= -1;
             }
 
-            jointState = GLobalJointState;
+            jointState = state;
             return VG_ReturnCode.SUCCESS;
         }
 
@@ -1914,9 +1913,9 @@ namespace ElleRel
             return m_objectHandler.GetUpstreamMovableVgObject(avatarID, handSide);
         }
 
-        internal VG_Articulation GetSameArticulation(Transform go, VG_ObjectJointConfig jointConfig)
+        internal VG_Articulation GetSameArticulation(Transform obj, VG_ObjectJointConfig jointConfig)
         {
-            VG_Articulation[] vgArticulations = go.GetComponents<VG_Articulation>();
+            VG_Articulation[] vgArticulations = obj.GetComponents<VG_Articulation>();
             foreach (VG_Articulation vgArticulation in vgArticulations)
             {
                 if (vgArticulation.IsSameArticulation(jointConfig))
@@ -1974,24 +1973,24 @@ namespace ElleRel
             // Here we are completing setting the zero-pose transform for the ChangeObjectJoint function that is called in the non 
             // script version of this function
 
-            IntPtr id = VG_TransformDataHelper.CreateDefaultTransformData();
+            IntPtr transform = VG_TransformDataHelper.CreateDefaultTransformData();
             // The rotation is normalized before building the matrix, so a caller's non-unit
             // quaternion does not skew the pose.
             zeroLocalRot.Normalize();
-            VG_TransformDataHelper.FillTransformDataPose(id, Matrix4x4.TRS(zeroLocalPos, zeroLocalRot, Vector3.one), false);
-            DLLvgsTransformDataSetId(id, selectedObject.GetInstanceID());
-            DLLvgsSetObjectZeroLocalPose(id);
-            DLLvgsTransformDataDelete(id);
+            VG_TransformDataHelper.FillTransformDataPose(transform, Matrix4x4.TRS(zeroLocalPos, zeroLocalRot, Vector3.one), false);
+            DLLvgsTransformDataSetId(transform, selectedObject.GetInstanceID());
+            DLLvgsSetObjectZeroLocalPose(transform);
+            DLLvgsTransformDataDelete(transform);
 
             // The joint config is filled after the zero pose is set, so it reflects the final
             // native state.
             VG_SelectedObject.FillJointConfig();
-            VG_Articulation vgArticulationCache = GetSameArticulation(selectedObject, VG_SelectedObject.m_jointConfig);
+            VG_Articulation matchingArticulation = GetSameArticulation(selectedObject, VG_SelectedObject.m_jointConfig);
             VG_Articulation vgArticulation = selectedObject.GetActiveComponent<VG_Articulation>();
             // When no component matches the new config, the active component is updated in place.
             // When a different matching component exists, it becomes active in place of the
             // current one, and the object is marked as changed by component.
-            if (vgArticulationCache == null)
+            if (matchingArticulation == null)
             {
                 VG_Controller.OnObjectJointChangedOnJointConfig.Invoke(VG_SelectedObject.m_jointConfig);
                 if (vgArticulation != null)
@@ -2004,7 +2003,7 @@ namespace ElleRel
                     VG_Controller.OnObjectInternalJointChanged.Invoke(selectedObject);
                 }
             }
-            else if (vgArticulationCache != vgArticulation)
+            else if (matchingArticulation != vgArticulation)
             {
                 VG_Controller.OnObjectJointChangedOnJointConfig.Invoke(VG_SelectedObject.m_jointConfig);
                 if (vgArticulation != null)
@@ -2015,8 +2014,8 @@ namespace ElleRel
                     vgArticulation.enabled = false;
                     vgArticulation.SetTransientDisable(false);
                 }
-                vgArticulationCache.enabled = true;
-                VG_Controller.OnObjectJointChanged.Invoke(vgArticulationCache);
+                matchingArticulation.enabled = true;
+                VG_Controller.OnObjectJointChanged.Invoke(matchingArticulation);
                 VG_SelectedObject.m_changeArticulationBy = VG_ChangeArticulationBy.ArticulationComponent;
             }
             return returnCode;
@@ -2161,7 +2160,7 @@ namespace ElleRel
             VG_TransformDataHelper.FillTransformDataFromArticulation(VG_SelectedObject.m_transformData, articulation);
 
             // Only negative native codes count as failure here. Positive codes are accepted.
-            if (DLLvgsChangeObjectJoint(VG_SelectedObject.m_transformData) < 0)
+            if (DLLvgsChangeObjectJoint(VG_SelectedObject.m_transformData) < VG_IReturnCode.SUCCESS)
             {
                 return VG_ReturnCode.DLL_FUNCTION_FAILED;
             }

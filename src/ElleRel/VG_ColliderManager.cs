@@ -183,10 +183,10 @@ namespace ElleRel
                     continue;
                 }
 
-                int ret_status = (int)SelectionInterface.GetPhysicalObjectTargetPose(grabKVP.Key.transform.GetInstanceID(), out var new_pos, out var new_rot);
-                // A status of 0 means a target pose is available; on any other status the helper
+                VG_ReturnCode ret_status = SelectionInterface.GetPhysicalObjectTargetPose(grabKVP.Key.transform.GetInstanceID(), out var new_pos, out var new_rot);
+                // A status of SUCCESS means a target pose is available; on any other status the helper
                 // is left where it is.
-                if (ret_status == 0)
+                if (ret_status == VG_ReturnCode.SUCCESS)
                 {
                     jointRB.linearVelocity = Vector3.zero;
                     jointRB.angularVelocity = Vector3.zero;
@@ -512,8 +512,8 @@ namespace ElleRel
         {
             // The hand's own tracker is removed while grasping, and each child collider is
             // force-cleared in the shared map so objects stop counting it as a contact.
-            if (hand.m_hand.TryGetComponent<VG_ColliderTest>(out VG_ColliderTest r_cp)) {
-                GameObject.DestroyImmediate(r_cp);
+            if (hand.m_hand.TryGetComponent<VG_ColliderTest>(out VG_ColliderTest tracker)) {
+                GameObject.DestroyImmediate(tracker);
             }
             
             Collider[] colliders = hand.m_hand.GetComponentsInChildren<Collider>();

@@ -363,7 +363,7 @@ namespace ElleRel
             // the second.
             avatarID = -1;
             var avatarID2 = -1;
-            if (VG_SelectionInterface.DLLvgsGetSensorControlledAvatarID(ref avatarID, ref avatarID2) != VG_Core.vgsReturnCode.VGS_SUCCESS)
+            if (VG_SelectionInterface.DLLvgsGetSensorControlledAvatarID(ref avatarID, ref avatarID2) != VG_ReturnCode.SUCCESS)
             {
                 return VG_ReturnCode.DLL_FUNCTION_FAILED;
             }
@@ -395,7 +395,7 @@ namespace ElleRel
                 return VG_ReturnCode.DLL_NOT_INITIALIZED;
             }
             
-            if (VG_SelectionInterface.DLLvgsGetSensorControlledAvatarID(ref avatarIDLeft, ref avatarIDRight) != VG_Core.vgsReturnCode.VGS_SUCCESS)
+            if (VG_SelectionInterface.DLLvgsGetSensorControlledAvatarID(ref avatarIDLeft, ref avatarIDRight) != VG_ReturnCode.SUCCESS)
             {
                 return VG_ReturnCode.DLL_FUNCTION_FAILED;
             }
@@ -623,7 +623,7 @@ namespace ElleRel
             }
 
             // Register objects
-            if (SelectionInterface.m_objectHandler.RegisterObjectRig(objTransforms, true) != VG_Core.vgsReturnCode.VGS_SUCCESS)
+            if (SelectionInterface.m_objectHandler.RegisterObjectRig(objTransforms, true) != VG_ReturnCode.SUCCESS)
             {
                 return VG_ReturnCode.DLL_FUNCTION_FAILED;
             }
@@ -1360,7 +1360,6 @@ namespace ElleRel
         {
             if (!IsEnabled())
             {
-                jointState = 0f;
                 return VG_ReturnCode.DLL_NOT_INITIALIZED;
             }
 
@@ -1466,7 +1465,7 @@ namespace ElleRel
                 return VG_ReturnCode.DLL_NOT_INITIALIZED;
             }
 
-            Vector3 anchorRot;
+            Vector3 anchorPosition;
             Quaternion jointRotation;
             
             // Convert world position and orientation to relative pose to the object
@@ -1474,7 +1473,7 @@ namespace ElleRel
             {
                 // This transform is not available if sample scene is converted into a prefab
                 // Fallback to manual mode
-                anchorRot = Vector3.zero;
+                anchorPosition = Vector3.zero;
                 jointRotation = Quaternion.identity;
             }
             else
@@ -1484,14 +1483,14 @@ namespace ElleRel
                 // with the anchor at (1,2,0) gives (0,2,0). If the object is rotated 90° about Y,
                 // the same world offset is rotated back by the inverse.
                 var objRotInv = Quaternion.Inverse(selectedObject.rotation);
-                anchorRot = objRotInv * (anchorTransform.position - selectedObject.position);
+                anchorPosition = objRotInv * (anchorTransform.position - selectedObject.position);
                 // The joint rotation becomes relative to the object, so that later rotations of
                 // the object carry the joint with it.
                 jointRotation = objRotInv * anchorTransform.rotation;
             }
 
             // The anchor offset and rotation computed above are passed on in object space.
-            return m_selectionInterface.ChangeObjectJoint(selectedObject, jointType, motionType, anchorRot, 
+            return m_selectionInterface.ChangeObjectJoint(selectedObject, jointType, motionType, anchorPosition, 
                 jointRotation, limit, screwRate, limit2, -1, true);
         }
         /**
@@ -2049,9 +2048,9 @@ namespace ElleRel
 
             // Controllers are looked up by the wrist transform's instance ID, so the hand must
             // have external controllers registered under that same wrist.
-            if (m_selectionInterface.GetExternalController(hand.m_hand.GetInstanceID(), out var c))
+            if (m_selectionInterface.GetExternalController(hand.m_hand.GetInstanceID(), out var controllers))
             {
-                foreach (var controller in c)
+                foreach (var controller in controllers)
                 {
                     // Only the first controller that is currently tracking gets a pulse. The
                     // return stops any further controllers from vibrating for the same event.
@@ -2084,7 +2083,7 @@ namespace ElleRel
                 return VG_ReturnCode.DLL_NOT_INITIALIZED;
             }
             
-            if (VG_SelectionInterface.DLLvgsGetReplayAvatarID(ref avatarID, ref avatarID2) != VG_Core.vgsReturnCode.VGS_SUCCESS)
+            if (VG_SelectionInterface.DLLvgsGetReplayAvatarID(ref avatarID, ref avatarID2) != VG_ReturnCode.SUCCESS)
             {
                 return VG_ReturnCode.DLL_FUNCTION_FAILED;
             }
@@ -2112,7 +2111,7 @@ namespace ElleRel
                 return VG_ReturnCode.DLL_NOT_INITIALIZED;
             }
             
-            if (VG_SelectionInterface.DLLvgsGetReplayAvatarID(ref avatarIDLeft, ref avatarIDRight) != VG_Core.vgsReturnCode.VGS_SUCCESS)
+            if (VG_SelectionInterface.DLLvgsGetReplayAvatarID(ref avatarIDLeft, ref avatarIDRight) != VG_ReturnCode.SUCCESS)
             {
                 return VG_ReturnCode.DLL_FUNCTION_FAILED;
             }

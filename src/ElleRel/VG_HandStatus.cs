@@ -207,7 +207,7 @@ namespace ElleRel
                 {
                     // Only reached when upstreamMovable is non-null, where the ID comes from the
                     // same transform.
-                    m_upstreamMovableObjectID = (upstreamObj.m_transform).GetInstanceID();
+                    m_upstreamMovableObjectID = upstreamObj.m_transform.GetInstanceID();
                 }
                 else
                 {
@@ -226,7 +226,7 @@ namespace ElleRel
             // leaks.
             IntPtr transformData = VG_TransformDataHelper.CreateDefaultTransformData();
             if (VG_SelectionInterface.DLLvgsGetRelativeGraspPose(m_avatarID, m_side, transformData) !=
-                (int) VG_ReturnCode.vgsSUCCESS)
+                VG_ReturnCode.SUCCESS)
             {
                 // On failure the grasp pose resets to identity rather than keeping last frame's
                 // value.
@@ -235,8 +235,7 @@ namespace ElleRel
                 VG_SelectionInterface.DLLvgsTransformDataDelete(transformData);
                 return;
             }
-            IntPtr matPtr = VG_SelectionInterface.DLLvgsTransformDataGetMatrix(transformData);
-            Matrix4x4 m = matPtr.ToMatrix();
+            Matrix4x4 m = VG_SelectionInterface.DLLvgsTransformDataGetMatrix(transformData).ToMatrix();
             m_graspPos = m.ToPosition();
             m_graspRot = m.ToQuaternion();
             VG_SelectionInterface.DLLvgsTransformDataDelete(transformData);

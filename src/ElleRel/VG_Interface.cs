@@ -15,8 +15,6 @@ namespace ElleRel
         /// </summary>
         internal static bool UseDllImport = true;
 
-        public static IntPtr Int0 = IntPtr.Zero;
-
         /// <summary>
         /// Cdecl matches the calling convention expected by the native library that invokes this
         /// delegate.

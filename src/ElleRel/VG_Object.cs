@@ -498,12 +498,12 @@ namespace ElleRel
             }
             // The snapshot is needed because hand updates can raise events that add to or remove
             // from m_indirectHands. Changing a HashSet while enumerating it would throw.
-            var m_indirectHands2 = new HashSet<VG_HandStatus>();
+            var indirectHandsSnapshot = new HashSet<VG_HandStatus>();
             foreach(var hand in m_indirectHands)
             {
-                m_indirectHands2.Add(hand);
+                indirectHandsSnapshot.Add(hand);
             }
-            foreach(var hand in m_indirectHands2)
+            foreach(var hand in indirectHandsSnapshot)
             {
                 hand.UpdateHandsUpstreamMovableObject();
             }
@@ -546,18 +546,18 @@ namespace ElleRel
         }
         internal VG_ReturnCode SetObjectPhysical()
         {
-            VG_PhysicalBy isDynamic = VG_PhysicalBy.NotPhysical;
+            VG_PhysicalBy physicalBy = VG_PhysicalBy.NotPhysical;
             // A kinematic Rigidbody counts as not physical. An ArticulationBody is used only when
             // there is no non-kinematic Rigidbody. Both fields are refreshed as a side effect.
             if(m_transform.TryGetComponent<Rigidbody>(out m_rigidbody) && !m_rigidbody.isKinematic)
             {
-                isDynamic = VG_PhysicalBy.RigidBody;
+                physicalBy = VG_PhysicalBy.RigidBody;
             }else if(m_transform.TryGetComponent<ArticulationBody>(out m_articulationbody))
             {
-                isDynamic = VG_PhysicalBy.ArticulationBody;
+                physicalBy = VG_PhysicalBy.ArticulationBody;
             }
 
-            if(isDynamic == VG_PhysicalBy.NotPhysical)
+            if(physicalBy == VG_PhysicalBy.NotPhysical)
             {
                 // Teardown runs only on the transition from physical to not physical. It
                 // unregisters the object, disconnects joints, restores grab properties, and
@@ -582,7 +582,7 @@ namespace ElleRel
                     }
                     VG_SelectionInterface.DLLvgsDeleteExternalJoint(m_transform.GetInstanceID());
                 }
-                m_isPhysicalBy = isDynamic;
+                m_isPhysicalBy = physicalBy;
                 return VG_ReturnCode.SUCCESS;
             }
 
@@ -596,23 +596,23 @@ namespace ElleRel
                 {
                     // The new state is recorded even when the call fails, so the next call takes a
                     // different branch instead of retrying.
-                    m_isPhysicalBy = isDynamic; // avoid log warning.
+                    m_isPhysicalBy = physicalBy; // avoid log warning.
                     return VG_ReturnCode.DLL_FUNCTION_FAILED;
                 }
                 VG_SelectionInterface.DLLvgsUpdateLinkedObjects();
                 if(IsArticulated(false))
                 {
-                    VG_Debug.LogWarning($"Since {m_transform.name} become physical, force joint to {VG_JointType.FLOATING.ToString()}.", m_transform);
+                    VG_Debug.LogWarning($"Since {m_transform.name} become physical, force joint to {VG_JointType.FLOATING}.", m_transform);
                     VG_Controller.ChangeObjectJoint(m_transform, VG_JointType.FLOATING, VG_MotionType.Limited,
                          null);
                 }
                 VG_ColliderManager.ConnectObjectWithJoint(this);
             }
-            else if(isDynamic != m_isPhysicalBy)
+            else if(physicalBy != m_isPhysicalBy)
             {
                 VG_ColliderManager.ConnectObjectWithJoint(this);
             }
-            else if(isDynamic == VG_PhysicalBy.ArticulationBody)
+            else if(physicalBy == VG_PhysicalBy.ArticulationBody)
             {
                 // When a child articulation becomes root, or a root becomes a child, the joint has
                 // to be reconnected. A root is connected as a whole, while a child does not need
@@ -624,7 +624,7 @@ namespace ElleRel
                 m_isRootArticulationBody = m_articulationbody.isRoot;
             }
 
-            if (isDynamic == VG_PhysicalBy.ArticulationBody && m_articulationbody != null)
+            if (physicalBy == VG_PhysicalBy.ArticulationBody && m_articulationbody != null)
             {
                 VG_JointType type = 
                     m_articulationbody.isRoot ? 
@@ -635,7 +635,7 @@ namespace ElleRel
                 VG_SelectionInterface.DLLvgsCreateExternalJoint(m_transform.GetInstanceID(), 
                     m_articulationbody.isRoot, type, center.x, center.y, center.z, axis.x, axis.y, axis.z);
             }
-            else if (isDynamic == VG_PhysicalBy.RigidBody && m_rigidbody != null)
+            else if (physicalBy == VG_PhysicalBy.RigidBody && m_rigidbody != null)
             {
                 // Any Rigidbody constraint is reported to the library as a FIXED external joint
                 // with a zero anchor and axis. With no constraints, the external joint is removed.
@@ -657,7 +657,7 @@ namespace ElleRel
                 UpdatePhysicalPropertyForGrabbing();
             }
             
-            m_isPhysicalBy = isDynamic;
+            m_isPhysicalBy = physicalBy;
             return VG_ReturnCode.SUCCESS;
         }
         internal VG_ReturnCode ResetPhysicalPropertyForGrabbing()

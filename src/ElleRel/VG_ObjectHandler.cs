@@ -134,16 +134,16 @@ namespace ElleRel
         /// </summary>
         internal List<Transform> GetNonSelectableObjects(bool includeHidden = true, bool includeUntagged = true)
         {
-            List<Transform> obj = new List<Transform>();
+            List<Transform> nonSelectableObjects = new List<Transform>();
 
             foreach (VG_Object item in m_objects.Values)
             {
                 if (item.m_transform == null || 
                     (includeHidden && !item.m_transform.gameObject.activeInHierarchy) || 
                     (includeUntagged && !UnityHelper.IsActiveObject(item.m_transform)))
-                    obj.Add(item.m_transform);
+                    nonSelectableObjects.Add(item.m_transform);
             }
-            return obj;
+            return nonSelectableObjects;
         }
 
         /// <summary>
@@ -327,13 +327,13 @@ namespace ElleRel
             HandleHelper<int> justReleasedObjectIds = new HandleHelper<int>(justReleasedObjectIdsAsArray);
             VG_SelectionInterface.DLLvgsGetJustReleasedObjects(justReleasedObjectIds.ptr);
 
-            foreach (int obj in justReleasedObjectIdsAsArray)
+            foreach (int objectID in justReleasedObjectIdsAsArray)
             {
-                if (m_objects.ContainsKey(obj))
+                if (m_objects.ContainsKey(objectID))
                 {
                     foreach (VG_HandStatus hand in VG_Controller.GetHands())
                     {
-                        if (hand.m_selectedObject == m_objects[obj].m_transform && hand.IsHolding())
+                        if (hand.m_selectedObject == m_objects[objectID].m_transform && hand.IsHolding())
                         {
                             hand.m_velocityTracker.AddObjectVelocity(hand.m_selectedObject);
                             VG_Controller.OnObjectFullyReleased.Invoke(hand);
@@ -344,7 +344,7 @@ namespace ElleRel
                 }
                 else
                 {
-                    VG_Debug.LogError("Released unknown object with ID: " + obj);
+                    VG_Debug.LogError("Released unknown object with ID: " + objectID);
                 }
             }
         }
@@ -362,15 +362,15 @@ namespace ElleRel
             HandleHelper<int> justReleasedObjectIds = new HandleHelper<int>(justReleasedObjectIdsAsArray);
             VG_SelectionInterface.DLLvgsGetJustIndirectlyReleasedObjects(justReleasedObjectIds.ptr);
 
-            foreach (int obj in justReleasedObjectIdsAsArray)
+            foreach (int objectID in justReleasedObjectIdsAsArray)
             {
-                if (m_objects.ContainsKey(obj))
+                if (m_objects.ContainsKey(objectID))
                 {
-                    VG_Controller.OnUpstreamMovableObjectFullyReleased.Invoke(m_objects[obj].m_transform);
+                    VG_Controller.OnUpstreamMovableObjectFullyReleased.Invoke(m_objects[objectID].m_transform);
 
                     foreach (VG_HandStatus hand in VG_Controller.GetHands())
                     {
-                        if (hand.m_upstreamMovableObject == m_objects[obj].m_transform)
+                        if (hand.m_upstreamMovableObject == m_objects[objectID].m_transform)
                         {
                             hand.m_velocityTracker.AddObjectVelocity(hand.m_upstreamMovableObject);
                             VG_Controller.OnUpstreamMovableObjectFullyReleasedByHand.Invoke(hand);
@@ -380,7 +380,7 @@ namespace ElleRel
                 }
                 else
                 {
-                    VG_Debug.LogError("Released unknown object with ID: " + obj);
+                    VG_Debug.LogError("Released unknown object with ID: " + objectID);
                 }
             }
         }
@@ -596,7 +596,7 @@ namespace ElleRel
                 nint defaultTransformData = VG_TransformDataHelper.CreateDefaultTransformData();
                 // Snaps the object into its joint limits at start so the scene pose is valid for
                 // the library.
-                if ((VG_ReturnCode)VG_SelectionInterface.DLLvgsLimitObjectJoint(id, defaultTransformData) == VG_ReturnCode.SUCCESS)
+                if (VG_SelectionInterface.DLLvgsLimitObjectJoint(id, defaultTransformData) == VG_ReturnCode.SUCCESS)
                 {
                     Matrix4x4 limitedMatrix = UnityHelper.ToMatrix(VG_SelectionInterface.DLLvgsTransformDataGetMatrix(defaultTransformData));
 
@@ -720,7 +720,7 @@ namespace ElleRel
         /// <summary>
         /// Adds root-first: parents are appended before the object itself.
         /// </summary>
-        private void RetrieveAncestorsRecursively(Transform obj, ref List<int> new_objects)
+        private void RetrieveAncestorsRecursively(Transform obj, ref List<int> ancestors)
         {
             int id = obj.GetInstanceID();
 
@@ -730,9 +730,9 @@ namespace ElleRel
             }
 
             if (obj.parent != null)
-                RetrieveAncestorsRecursively(obj.parent, ref new_objects);
+                RetrieveAncestorsRecursively(obj.parent, ref ancestors);
 
-            new_objects.Add(id);
+            ancestors.Add(id);
         }
 
         internal void CheckAndRegisterAncestors(int objectID)
@@ -750,9 +750,9 @@ namespace ElleRel
                     nint[] vgTransformDataArray = new nint[new_objects.Count];
                     int ix = 0;
 
-                    foreach (int new_object in new_objects)
+                    foreach (int newObjectId in new_objects)
                     {
-                        if (TryGetObject(new_object, out VG_Object newObject))
+                        if (TryGetObject(newObjectId, out VG_Object newObject))
                         {
                             vgTransformDataArray[ix] = newObject.m_transformData;
                             ix++;

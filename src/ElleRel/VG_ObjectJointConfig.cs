@@ -29,7 +29,7 @@ namespace ElleRel
         /// The affordance of the object.
         /// </summary>
         [Tooltip("The affordance of the object, default is only graspable.")]
-        public int m_affordance = 1;/// <summary>
+        public int m_affordance = VG_Affordances.VG_AFFORD_TRANSLATE;/// <summary>
                                     /// Joint anchor (center) position in object's coordinate frame.
                                     /// </summary>
         [Tooltip("Joint anchor (center) in object's coordinate frame")]
@@ -139,13 +139,13 @@ namespace ElleRel
 
             // Exact float comparison, so a state that differs from the limit by rounding does not
             // match.
-            var back = m_discrete[0] == m_limit[0] && m_discrete[1] == m_limit[1];
+            var discreteMatchesLimit = m_discrete[0] == m_limit[0] && m_discrete[1] == m_limit[1];
             if (m_jointType != VG_JointType.PLANAR)
             {
-                return back;
+                return discreteMatchesLimit;
             }
 
-            if (!back)
+            if (!discreteMatchesLimit)
             {
                 return false;
             }

@@ -95,7 +95,7 @@ namespace ElleRel
 
         public override void Run()
         {
-            m_returnCode = (VG_ReturnCode)VG_SelectionInterface.DLLvgsExportOBJ(object_transform, object_vertices.ptr, (uint)object_vertices.count, object_triangles.ptr, (uint)object_triangles.count, 3, true, true) == 0 ? VG_ReturnCode.SUCCESS : VG_ReturnCode.DLL_FUNCTION_FAILED;
+            m_returnCode = VG_SelectionInterface.DLLvgsExportOBJ(object_transform, object_vertices.ptr, (uint)object_vertices.count, object_triangles.ptr, (uint)object_triangles.count, 3, true, true) == VG_ReturnCode.SUCCESS ? VG_ReturnCode.SUCCESS : VG_ReturnCode.DLL_FUNCTION_FAILED;
         }
     }
 
@@ -106,7 +106,7 @@ namespace ElleRel
 
         public override void Run()
         {
-            m_returnCode = (VG_ReturnCode)VG_SelectionInterface.DLLvgsFitRootBoxForUnbakedObject(object_transform, object_vertices.ptr, (uint)object_vertices.count, object_triangles.ptr, (uint)object_triangles.count, 3, false) == 0 ? VG_ReturnCode.SUCCESS : VG_ReturnCode.DLL_FUNCTION_FAILED;
+            m_returnCode = VG_SelectionInterface.DLLvgsFitRootBoxForUnbakedObject(object_transform, object_vertices.ptr, (uint)object_vertices.count, object_triangles.ptr, (uint)object_triangles.count, 3, false) == VG_ReturnCode.SUCCESS ? VG_ReturnCode.SUCCESS : VG_ReturnCode.DLL_FUNCTION_FAILED;
         }
     }
 }

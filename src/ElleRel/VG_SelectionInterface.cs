@@ -187,7 +187,7 @@ namespace ElleRel
         [DllImport("ellerel-selection", EntryPoint = "vgsRegisterSkinClusterFromData")]
         internal static extern VG_IReturnCode DLLvgsRegisterSkinClusterFromData(int avatarID, int jointID, System.IntPtr indices, System.IntPtr weights, int numIndices);
         /// <summary>
-        /// This call closes the sequence started at line 137. The isRemote, saveDebugFile and
+        /// This call closes the sequence started by DLLvgsRegisterAvatarFromData. The isRemote, saveDebugFile and
         /// mirrorHands flags are fixed at this point.
         /// </summary>
         [DllImport("ellerel-selection", EntryPoint = "vgsCompleteAvatarRegistration")]
@@ -418,7 +418,7 @@ namespace ElleRel
         [DllImport("ellerel-selection", EntryPoint = "vgsGetUpstreamMovableObject")]
         internal static extern VG_IReturnCode DLLvgsGetUpstreamMovableObject(int avatarID, VG_HandSide handSide, ref int objectId);
         [DllImport("ellerel-selection", EntryPoint = "vgsGetUpstreamMovableObjectOnObject")]
-        internal static extern VG_IReturnCode DLLvgsGetUpstreamMovableObjectOnObject(int objectID, ref int objectId);
+        internal static extern VG_IReturnCode DLLvgsGetUpstreamMovableObjectOnObject(int objectID, ref int upstreamObjectId);
 
         /// <summary>
         /// Count query for the linked-object buffer filled by DLLvgsGetLinkedObjects for the same
@@ -597,7 +597,7 @@ namespace ElleRel
         [DllImport("ellerel-selection", EntryPoint = "vgsSetThrowVelocityScaleForObject")]
         internal static extern VG_IReturnCode DLLvgsSetThrowVelocityScaleForObject(int objectID, float throwVelocityScale);
         [DllImport("ellerel-selection", EntryPoint = "vgsSetThrowAngularVelocityScale")]
-        internal static extern VG_IReturnCode DLLvgsSetThrowAngularVelocityScale(float throwVelocityScale);
+        internal static extern VG_IReturnCode DLLvgsSetThrowAngularVelocityScale(float throwAngularVelocityScale);
         [DllImport("ellerel-selection", EntryPoint = "vgsSetThrowAngularVelocityScaleForObject")]
         internal static extern VG_IReturnCode DLLvgsSetThrowAngularVelocityScaleForObject(int objectID, float throwAngularVelocityScale);
         [DllImport("ellerel-selection", EntryPoint = "vgsSetStaticGraspSelectionMethod")]
@@ -711,7 +711,7 @@ namespace ElleRel
             // code.
             DLLvgsSetDebugFunction(Marshal.GetFunctionPointerForDelegate(m_debugCallback));
             // Names the log file that native diagnostics are written to. The name goes through
-            // ConversionHelper.StringToByteArray because the binding at line 108 takes an IntPtr,
+            // ConversionHelper.StringToByteArray because the DLLvgsSetDebugFile binding takes an IntPtr,
             // not a managed string.
             DLLvgsSetDebugFile(ConversionHelper.StringToByteArray("unity-vgselection.log", false));
         }

@@ -217,12 +217,12 @@ namespace ElleRel
         /// </summary>
         public void SetAffordances(int affordance)
         {
-            m_graspable = (affordance & 1) > 0 ? true : false;
-            m_indexPushable = (affordance & 2) > 0 ? true : false;
-            m_palmPushable = (affordance & 4) > 0 ? true : false;
-            m_bounces = (affordance & 8) > 0 ? true : false;
-            m_bounces_two_state = (affordance & 16) > 0 ? true : false;
-            m_snaps = (affordance & 32) > 0 ? true : false;
+            m_graspable = (affordance & 1) > 0;
+            m_indexPushable = (affordance & 2) > 0;
+            m_palmPushable = (affordance & 4) > 0;
+            m_bounces = (affordance & 8) > 0;
+            m_bounces_two_state = (affordance & 16) > 0;
+            m_snaps = (affordance & 32) > 0;
         }
 
         public bool IsPushable()
@@ -232,7 +232,7 @@ namespace ElleRel
 
         public bool IsGraspable()
         {
-            return m_graspable ? true : false;
+            return m_graspable;
         }
     }
 }

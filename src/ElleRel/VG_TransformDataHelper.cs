@@ -145,7 +145,7 @@ namespace ElleRel
                     VG_SelectionInterface.DLLvgsTransformDataSetArticulationRange(t, 0, 0);  // also not used. 
                     VG_SelectionInterface.DLLvgsTransformDataSetArticulationVelocity(t, 0);
                     VG_SelectionInterface.DLLvgsTransformDataSetUserSpecifiedJointCenter(t, false);
-                    VG_SelectionInterface.DLLvgsTransformDataSetAffordance(t, (int)VG_Affordances.VG_AFFORD_TRANSLATE);
+                    VG_SelectionInterface.DLLvgsTransformDataSetAffordance(t, VG_Affordances.VG_AFFORD_TRANSLATE);
                 }
                 else
                 {
@@ -158,7 +158,7 @@ namespace ElleRel
                 Vector3 aOfFloating = Vector3.up;
                 // Only objects with a MeshRenderer become FLOATING; anything else defaults to
                 // ROOT.
-                VG_SelectionInterface.DLLvgsTransformDataSetArticulationType(t, ((isObject && obj.TryGetComponent<MeshRenderer>(out _))) ? (int)VG_JointType.FLOATING : (int)VG_JointType.ROOT);
+                VG_SelectionInterface.DLLvgsTransformDataSetArticulationType(t, (isObject && obj.TryGetComponent<MeshRenderer>(out _)) ? (int)VG_JointType.FLOATING : (int)VG_JointType.ROOT);
                 // Physics bodies override the choice above, even when there is no MeshRenderer.
                 if (IsPhysicalObject(obj))
                 {
@@ -169,7 +169,7 @@ namespace ElleRel
                 VG_SelectionInterface.DLLvgsTransformDataSetArticulationRange(t, 0, 0);  // also not used. 
                 VG_SelectionInterface.DLLvgsTransformDataSetArticulationVelocity(t, 0);
                 VG_SelectionInterface.DLLvgsTransformDataSetUserSpecifiedJointCenter(t, false);
-                VG_SelectionInterface.DLLvgsTransformDataSetAffordance(t, (int)VG_Affordances.VG_AFFORD_TRANSLATE);
+                VG_SelectionInterface.DLLvgsTransformDataSetAffordance(t, VG_Affordances.VG_AFFORD_TRANSLATE);
             }
         }
 
@@ -190,7 +190,7 @@ namespace ElleRel
             FillTransformDataFromArticulation(t, obj, UnityHelper.IsObject(obj));
 
             // Behavior selection
-            if (!obj.TryGetComponent<VG_Interactable>(out VG_Interactable grasp))
+            if (!obj.TryGetComponent<VG_Interactable>(out VG_Interactable interactable))
             {
                 VG_SelectionInterface.DLLvgsTransformDataSetInteractionType(t, (int)DEFAULT_INTERACTION_TYPE);
                 VG_SelectionInterface.DLLvgsTransformDataSetSynthesisMethod(t, (int)DEFAULT_SYNTHESIS_METHOD);
@@ -199,14 +199,14 @@ namespace ElleRel
             }
             else
             {
-                VG_SelectionInterface.DLLvgsTransformDataSetInteractionType(t, (int)grasp.m_interactionType);
+                VG_SelectionInterface.DLLvgsTransformDataSetInteractionType(t, (int)interactable.m_interactionType);
                 // JUMP_PRIMARY_GRASP needs a static grasp; every other interaction type uses a
                 // dynamic one.
-                VG_SelectionInterface.DLLvgsTransformDataSetSynthesisMethod(t, (grasp.m_interactionType == VG_InteractionType.JUMP_PRIMARY_GRASP)
+                VG_SelectionInterface.DLLvgsTransformDataSetSynthesisMethod(t, (interactable.m_interactionType == VG_InteractionType.JUMP_PRIMARY_GRASP)
                                                                 ? (int)VG_SynthesisMethod.STATIC_GRASP
                                                                 : (int)VG_SynthesisMethod.DYNAMIC_GRASP);
-                VG_SelectionInterface.DLLvgsTransformDataSetThrowVelocityScale(t, grasp.m_throwVelocityScale);
-                VG_SelectionInterface.DLLvgsTransformDataSetThrowAngularVelocityScale(t, grasp.m_throwAngularVelocityScale);
+                VG_SelectionInterface.DLLvgsTransformDataSetThrowVelocityScale(t, interactable.m_throwVelocityScale);
+                VG_SelectionInterface.DLLvgsTransformDataSetThrowAngularVelocityScale(t, interactable.m_throwAngularVelocityScale);
             }
 
             // Push? this one needs to override the interactiontype. 
@@ -242,15 +242,15 @@ namespace ElleRel
         }
 
         /// <summary>
-        /// A nonzero parent overrides the hierarchy parent, because an instance id is never 0;
+        /// A nonzero parentId overrides the hierarchy parent, because an instance id is never 0;
         /// otherwise -1 marks a root.
         /// </summary>
-        internal static void FillTransformDataFromRig(IntPtr t, Transform obj, int parent = 0)
+        internal static void FillTransformDataFromRig(IntPtr t, Transform obj, int parentId = 0)
         {
             VG_SelectionInterface.DLLvgsTransformDataSetId(t, obj.GetInstanceID());
             // Unlike objects, rig bone names are sent uncleaned.
             VG_SelectionInterface.DLLvgsTransformDataSetObjectName(t, ConversionHelper.StringToByteArray(obj.name));
-            VG_SelectionInterface.DLLvgsTransformDataSetParentId(t, parent != 0 ?  parent : (obj.parent == null) ? -1 : obj.parent.GetInstanceID());
+            VG_SelectionInterface.DLLvgsTransformDataSetParentId(t, parentId != 0 ?  parentId : (obj.parent == null) ? -1 : obj.parent.GetInstanceID());
             VG_SelectionInterface.DLLvgsTransformDataSetMatrixType(t, UNITY_MATRIX);
             Matrix4x4 unityMatrix = Matrix4x4.TRS(obj.position.TrimEpsilon(), obj.rotation, Vector3.one);  // assume articulation pivot does not include scale.
             for (int i = 0; i < 16; ++i) { aMatrix[i] = unityMatrix[i]; }
@@ -260,10 +260,10 @@ namespace ElleRel
         /// <summary>
         /// The caller owns the returned native record.
         /// </summary>
-        internal static IntPtr CreateTransformDataFromRig(Transform obj, int parent = 0)
+        internal static IntPtr CreateTransformDataFromRig(Transform obj, int parentId = 0)
         {
             IntPtr t = VG_TransformDataHelper.CreateDefaultTransformData();
-            VG_TransformDataHelper.FillTransformDataFromRig(t, obj, parent);
+            VG_TransformDataHelper.FillTransformDataFromRig(t, obj, parentId);
             return t;
         }
 

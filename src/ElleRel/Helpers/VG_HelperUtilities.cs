@@ -20,8 +20,7 @@ namespace ElleRel.Helpers
         /// </summary>
         public static bool IsLinux()
         {
-            var pid = System.Environment.OSVersion.Platform;
-            switch (pid)
+            switch (System.Environment.OSVersion.Platform)
             {
                 case PlatformID.Unix:
                 case PlatformID.MacOSX:
@@ -60,16 +59,16 @@ namespace ElleRel.Helpers
         {
             string res = "";
             string dllName = GetDllName(dllHint);
-            List<string> p = new List<string>();
-            p.Add(Application.dataPath + "/Plugins/");  // Unity 2022/2023
-            p.Add(Application.dataPath + "/Plugins/x86_64/");  // ElleRel
-            p.Add(Application.dataPath + "/Plugins/Android/");  // Quest
-            p.Add(Application.dataPath + "/ThirdParty/ElleRel/Plugins/x86_64/");  // ElleRel
+            List<string> folders = new List<string>();
+            folders.Add(Application.dataPath + "/Plugins/");  // Unity 2022/2023
+            folders.Add(Application.dataPath + "/Plugins/x86_64/");  // ElleRel
+            folders.Add(Application.dataPath + "/Plugins/Android/");  // Quest
+            folders.Add(Application.dataPath + "/ThirdParty/ElleRel/Plugins/x86_64/");  // ElleRel
             // Android players hold native libraries under lib/<abi> next to the data folder.
-            p.Add(System.IO.Path.GetDirectoryName(Application.dataPath) + "/lib/arm/");
-            p.Add(System.IO.Path.GetDirectoryName(Application.dataPath) + "/lib/arm64/");
+            folders.Add(System.IO.Path.GetDirectoryName(Application.dataPath) + "/lib/arm/");
+            folders.Add(System.IO.Path.GetDirectoryName(Application.dataPath) + "/lib/arm64/");
 
-            foreach (string path in p)
+            foreach (string path in folders)
             {
                 if (System.IO.File.Exists(path + dllName))
                 {
@@ -180,8 +179,8 @@ namespace ElleRel.Helpers
             {
                 arr[i] = (byte)cs[i];
             }
-            arr[s.Length] = (byte)0;  // terminate.
-            IntPtr pnt = System.Runtime.InteropServices.Marshal.AllocCoTaskMem((s.Length + 1));
+            arr[s.Length] = 0;  // terminate.
+            IntPtr pnt = System.Runtime.InteropServices.Marshal.AllocCoTaskMem(s.Length + 1);
             Marshal.Copy(arr, 0, pnt, s.Length + 1);
 
             if (s != Marshal.PtrToStringAnsi(pnt))
