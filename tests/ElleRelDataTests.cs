@@ -10,7 +10,7 @@ using RC = ElleRel.VG_Core.vgsReturnCode;
 
 /// <summary>
 /// ElleRel's grasp database, recording and replay, manual hand mapping, debug logging and free
-/// tier (issue 7), through the host's scene and lines.
+/// tier, through the host's scene and lines.
 /// </summary>
 public class ElleRelDataTests : IDisposable
 {

@@ -8,7 +8,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Rules carried by ElleRel's own types (issue 3): matrix layout shared with the native side,
+    /// Rules carried by ElleRel's own types: matrix layout shared with the native side,
     /// component choice, controller creation by name, bone tags, profiles and articulations.
     /// </summary>
     public class ElleRelTypesTests
